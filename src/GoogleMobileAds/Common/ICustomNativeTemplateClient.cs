@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using GoogleMobileAds.Api;
+using UnityEngine;
+
+
+namespace GoogleMobileAds.Common
+{
+    /// <summary>
+    /// GetText and GetImageByteArray look up assets by key string and return per-asset content.
+    /// </summary>
+    public interface ICustomNativeTemplateClient
+    {
+        string GetTemplateId();
+
+        byte[] GetImageByteArray(string key);
+
+        List<string> GetAvailableAssetNames();
+
+        string GetText(string key);
+
+        void PerformClick(string assetName);
+
+        void RecordImpression();
+    }
+
+
+}

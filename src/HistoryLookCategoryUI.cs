@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using SQLite4Unity3d;
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// Visited categories are child rows of this transform, with the newest or last clicked row moved
+/// to the top.
+/// </summary>
+public class HistoryLookCategoryUI : MonoBehaviour
+{
+	private void Start()
+	{
+		IEnumerable<HistoryCategory> historyCategorys = ValdaraDanmuDB.Instance.ds.GetHistoryCategorys();
+		// Only the first stored category is underlined and loaded at start; the rest are added
+		// plain.
+		bool b = true;
+		foreach (HistoryCategory historyCategory in historyCategorys)
+		{
+			CategoryItemUI categoryItemUI = this.addCategory(historyCategory.Name, historyCategory.Url, b);
+			if (b)
+			{
+				this.ClickCategory(categoryItemUI);
+			}
+			b = false;
+		}
+	}
+
+	private CategoryItemUI addCategory(string name, string url, bool setFontStyle = true)
+	{
+		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.CategoryUIPrefab);
+		gameObject.transform.SetParent(base.transform, false);
+		CategoryItemUI component = gameObject.GetComponent<CategoryItemUI>();
+		component.Initial(name, url);
+		if (setFontStyle)
+		{
+			this.SetClickFontStyle(component);
+		}
+		return component;
+	}
+
+	public void AddCategory(string name, string url, bool setFontStyle = true)
+	{
+		// A false result means the category already exists, so the existing row is underlined and
+		// moved up instead of adding a second row.
+		bool flag = ValdaraDanmuDB.Instance.ds.HistoryCategoryAddOrUpdate(new HistoryCategory
+		{
+			Name = name,
+			Url = url
+		});
+		if (!flag)
+		{
+			Transform transform = this.SetClickFontStyle(name);
+			transform.transform.SetAsFirstSibling();
+		}
+		else
+		{
+			this.addCategory(name, url, setFontStyle);
+		}
+	}
+
+	public void ClickCategory(CategoryItemUI item)
+	{
+		// The stored url is a site-relative path, so the host is prefixed here.
+		this.Loader.SendMessage("LoadUpersAndTags", "https://www.valdara.com" + item.url);
+		this.SetClickFontStyle(item);
+		item.transform.SetAsFirstSibling();
+		// The history row is looked up by category name, not by url.
+		ValdaraDanmuDB.Instance.ds.UpdateHistoryCategorySortTime(item.CategoryName);
+	}
+
+	public void SetClickFontStyle(CategoryItemUI item)
+	{
+		// Every child must carry a CategoryItemUI; only the clicked one is underlined.
+		foreach (object obj in base.transform)
+		{
+			Transform transform = (Transform)obj;
+			if (transform != item.transform)
+			{
+				transform.GetComponent<CategoryItemUI>().Name.fontStyle = FontStyles.Normal;
+			}
+			else
+			{
+				item.Name.fontStyle = FontStyles.Underline;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Matches on displayed text and returns the last matching child, or null when none matches.
+	/// </summary>
+	public Transform SetClickFontStyle(string name)
+	{
+		Transform transform = null;
+		foreach (object obj in base.transform)
+		{
+			Transform transform2 = (Transform)obj;
+			TextMeshProUGUI name2 = transform2.GetComponent<CategoryItemUI>().Name;
+			if (name2.text == name)
+			{
+				name2.fontStyle = FontStyles.Underline;
+				transform = transform2;
+			}
+			else
+			{
+				name2.fontStyle = FontStyles.Normal;
+			}
+		}
+		return transform;
+	}
+
+	public WebPageLoader Loader;
+
+	public GameObject CategoryUIPrefab;
+}

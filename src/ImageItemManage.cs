@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ImageItemManage : MonoBehaviour
+{
+	public void SetTexture(Texture2D Texture)
+	{
+		// Height/width ratio. For example, a 200x100 texture gives 0.5, and in a 300x300 cell
+		// anchorMin.y = 1 - 150/300 = 0.5.
+		float num = (float)Texture.height * 1f / (float)Texture.width;
+		this.parentGrid = base.GetComponentInParent<GridLayoutGroup>();
+		Vector2 cellSize = this.parentGrid.cellSize;
+		float num2 = cellSize.x * num;
+		this.Img.texture = Texture;
+		this.Img.uvRect = new Rect(0f, 0f, 1f, 1f);
+		(base.transform as RectTransform).anchorMin = new Vector2(0f, 1f - num2 / cellSize.y);
+		// The tag must exist in the project's tag list.
+		base.gameObject.tag = "batchImgReady";
+	}
+
+	public Texture2D DefaultTexture;
+
+	public RawImage Img;
+
+	private GridLayoutGroup parentGrid;
+}

@@ -1,0 +1,58 @@
+using System.Collections;
+using System.Collections.Generic;
+using System;
+using System.Net; 
+using System.IO; 
+using UnityEngine;
+using System.Threading.Tasks;
+using Unity.IO.Compression;
+
+/// <summary>
+/// Wraps the two home-screen endpoints; the HttpWebRequest path runs off the main thread, so
+/// callers must hop back before touching Unity objects.
+/// </summary>
+public class ValdaRaUIAPI 
+{
+    //api
+    public string MainYanZhiUrl = "https://apiv2.douyucdn.cn/live/home/custom?chan_id=121&client_sys=android";
+
+    public string MainRollImgUrl = "https://capi.douyucdn.cn/api/v1/slide/6?version=2.53&client_sys=android";
+ 
+    private TaskFactory tf = new TaskFactory();
+
+
+    //基础版,不考虑时延
+    private Task<string> DownHtml(string url)
+    {
+        var req = (HttpWebRequest)WebRequest.Create(url);
+        // FromAsync turns the Begin/End pair into a Task; a failed request ends faulted rather
+        // than throwing here.
+        Task<WebResponse> task = tf.FromAsync<WebResponse>(req.BeginGetResponse, req.EndGetResponse, null);
+        return task.ContinueWith(_t =>
+        {
+            //判断当前这个Task是啥状态
+            if (_t.IsCompleted && !_t.IsFaulted)
+            {
+                Debug.Log("coxx");
+                using (var rp = new StreamReader(_t.Result.GetResponseStream()))
+                {
+                    return rp.ReadToEnd();
+                }
+            }
+            // Reached only when the request faulted; returns an empty string so continuations
+            // always get a string.
+            Debug.Log(_t.Exception.ToString());
+            return string.Empty;
+        });
+    }
+
+    /// <summary>
+    /// 下载完HTTP后运行一个协程处理HTML
+    /// </summary>
+    public void DownHtml(MonoBehaviour runner,string url,IEnumerator htmlProcess)
+    {
+        // The downloaded text is discarded and the coroutine starts from the continuation thread,
+        // not the Unity main thread.
+        this.DownHtml(url).ContinueWith(t=> runner.StartCoroutine(htmlProcess));
+    }
+}
