@@ -508,7 +508,7 @@ public class DanMuSender : MonoBehaviour
 
     public class LoginRequest : Valdara.SDK.BaseMessage
     {
-        public LoginRequest(string roomId, string un, string devid, string biz, string stk, string ltkid) : base("loginreq", MsgType.DAM_LOGIN_REQ)
+        public LoginRequest(string roomId, string un, string devid, string biz, string stk, string ltkid) : base("loginreq", MsgType.ClientToServer)
         {
             var rt = GetTimeStamp();
             // vk is the MD5 of timestamp + key + devid and goes out with the same rt, so both must
@@ -522,7 +522,7 @@ public class DanMuSender : MonoBehaviour
 
     public class ChatMessage : Valdara.SDK.BaseMessage
     {
-        public ChatMessage(string ctn, string dy, string sender) : base("chatmessage", MsgType.DAM_CHART_MSG)
+        public ChatMessage(string ctn, string dy, string sender) : base("chatmessage", MsgType.ClientToServer)
         {
             // Values are put into the STT text unescaped, so a '/' or '@' in ctn changes the
             // fields that get parsed.
@@ -569,7 +569,7 @@ public class DanMuSender : MonoBehaviour
 
     public class Chatmsgrep : Valdara.SDK.BaseMessage
     {
-        public Chatmsgrep(string suid, string rid, string chatmsgid) : base("chatmsgrep", MsgType.DAM_LOGIN_REQ)
+        public Chatmsgrep(string suid, string rid, string chatmsgid) : base("chatmsgrep", MsgType.ClientToServer)
         {
             Datas = new Dictionary<string, object>()
             {
@@ -603,7 +603,7 @@ public class DanMuSender : MonoBehaviour
         /// <summary>
         /// limittime is in seconds; the default 24 * 60 * 60 = 86400 is one day.
         /// </summary>
-        public NewBlackReq(string uid, string oid, string rid, int limittime = 24 * 60 * 60) : base("newblackreq", MsgType.DAM_LOGIN_REQ)
+        public NewBlackReq(string uid, string oid, string rid, int limittime = 24 * 60 * 60) : base("newblackreq", MsgType.ClientToServer)
         {
             Datas = new Dictionary<string, object>()
             {

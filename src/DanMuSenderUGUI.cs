@@ -202,7 +202,7 @@ public class DanMuSenderUGUI : MonoBehaviour
 
     public class LoginRequest : Valdara.SDK.BaseMessage
     {
-        public LoginRequest(string roomId, string un, string devid, string biz, string stk, string ltkid) : base("loginreq", MsgType.DAM_LOGIN_REQ)
+        public LoginRequest(string roomId, string un, string devid, string biz, string stk, string ltkid) : base("loginreq", MsgType.ClientToServer)
         {
             var rt = GetTimeStamp();
             // Same vk rule as the sender: MD5 of timestamp + key + devid, sent together with that
@@ -216,7 +216,7 @@ public class DanMuSenderUGUI : MonoBehaviour
 
     public class ChatMessage : Valdara.SDK.BaseMessage
     {
-        public ChatMessage(string ctn, string dy, string sender) : base("chatmessage", MsgType.DAM_CHART_MSG)
+        public ChatMessage(string ctn, string dy, string sender) : base("chatmessage", MsgType.ClientToServer)
         {
             Datas = STT.Deserialize($"type@=chatmessage/content@={ctn}/col@=0/dy@={dy}/sender@={sender}/pid@=/ifs@=0/nc@=0/rev@=0/");
         }

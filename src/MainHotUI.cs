@@ -93,6 +93,7 @@ public class MainHotUI : IReloadable
 
                 RoomItemUI room = tContent.GetChild(j_safe).GetComponent<RoomItemUI>();
                 room.Initial(data.room_src, data.room_id,new string[] { data.online, data.nickname, data.room_name });
+                room.InitialImage(true);
             }
         }
     }

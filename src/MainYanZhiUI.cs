@@ -165,6 +165,7 @@ public class MainYanZhiUI : IReloadable
 
                             RoomItemUI ui = tContent.GetChild(j).GetComponent<RoomItemUI>();
                             ui.Initial(room.vertical_src,room.room_id, new string[] { room.online_num, room.nickname, room.room_name, room.anchor_city });
+                            ui.InitialImage(true);
                         }
                     }
                 }

@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using System.IO;
 using SQLite4Unity3d;
+using SQLite;
 
 namespace SQLite4Unity3d {
 public class DataService {

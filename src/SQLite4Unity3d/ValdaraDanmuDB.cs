@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using SQLite4Unity3d;
+using SQLite;
 using UnityEngine;
 using UnityEngine.UI;
 
