@@ -6,8 +6,8 @@ public class ObjectsPool : MonoBehaviour
 {
 	private void Start()
 	{
-		// Registers by content type; a second pool of the same type makes Dictionary.Add throw.
-		ObjectsPool.Instance.Add(this.PoolContentType, this);
+		// Registers by content type; a pool made when its scene loads again replaces the destroyed one.
+		ObjectsPool.Instance[this.PoolContentType] = this;
 		for (int i = 0; i < this.InitialCount; i++)
 		{
 			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.Prefab);

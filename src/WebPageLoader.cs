@@ -159,7 +159,7 @@ public class WebPageLoader : MonoBehaviour
             // JSON keys must match GetTagRoomsRet field names. data and data.rl must be present.
             GetTagRoomsRet roomsRet = JsonUtility.FromJson<GetTagRoomsRet>(json);
             int count = roomsRet.data.rl.Length;
-            for (int i = 0; i < roomsRet.data.rl.Length; i++,i++)
+            for (int i = 0; i < roomsRet.data.rl.Length; i++)
             {
                 int rid = roomsRet.data.rl[i].rid;
                 string rs1 = roomsRet.data.rl[i].rs1;
