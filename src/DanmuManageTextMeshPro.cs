@@ -67,6 +67,7 @@ public class DanmuManageTextMeshPro : MonoBehaviour,IPointerDownHandler,IPointer
       // Moves a fixed step per frame, not per elapsed time, so the speed follows the frame rate.
       anchoredPositionCache = anchoredPositionCache + new Vector2(addXEachFrame, 0);
       RectTransform.anchoredPosition = anchoredPositionCache;
+      X = anchoredPositionCache.x;
       if (anchoredPositionCache.x - HideX < 1)
       {
         Hide();

@@ -103,7 +103,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null) { Engine.SendMessage(this, methodName, value); }
         public void SendMessageUpwards(string methodName, object value = null)
         {
-            for (var t = transform; t != null; t = t.parentT) Engine.SendMessage(t.gameObject, methodName, value);
+            for (var t = transform; t != null; t = t.parentT) Engine.SendMessage(t.gameObject, methodName, value, false);
         }
     }
 

@@ -363,7 +363,13 @@ namespace UnityEngine
                 Execute<IPointerClickHandler>(press, h => h.OnPointerClick(data));
             Input.Release();
         }
-        public static void Click(GameObject go) { PointerUp(go, PointerDown(go), true); Frame(); }
+        public static void Click(GameObject go)
+        {
+            var press = PointerDown(go);
+            Frame();
+            PointerUp(go, press, true);
+            Frame();
+        }
         public static void Press(GameObject go, float seconds)
         {
             var press = PointerDown(go);

@@ -70,7 +70,13 @@ namespace UnityEngine
     {
         /// <summary>Desktop unless the host sets it.</summary>
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-        public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".valdara");
+        static string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".valdara");
+        /// <summary>Exists when read, as Unity makes it before the scripts run.</summary>
+        public static string persistentDataPath
+        {
+            get { Directory.CreateDirectory(dataFolder); return dataFolder; }
+            set { dataFolder = value; }
+        }
         /// <summary>The build output, which holds StreamingAssets/.</summary>
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static int targetFrameRate = -1;
