@@ -87,7 +87,7 @@ namespace Valdara.SDK
             var data = ValdaraFrame.Pack(msg);
             try
             {
-                Write(data);
+                Write(client, data);
             }
             catch (Exception e)
             {
@@ -100,18 +100,20 @@ namespace Valdara.SDK
         /// </summary>
         public void Logout()
         {
-            if (!IsConnected)
+            //先置空当前连接，服务器随后断开时接收线程不报错
+            var c = Interlocked.Exchange(ref client, null);
+            if (c == null)
             {
                 return;
             }
             try
             {
-                Write(ValdaraFrame.Pack(new LogoutMessage()));
+                Write(c, ValdaraFrame.Pack(new LogoutMessage()));
             }
             catch
             {
             }
-            Close();
+            c.Close();
         }
 
         public void Close()
@@ -123,9 +125,8 @@ namespace Valdara.SDK
             }
         }
 
-        void Write(byte[] data)
+        void Write(TcpClient c, byte[] data)
         {
-            var c = client;
             lock (sendLock)
             {
                 c.GetStream().Write(data, 0, data.Length);
