@@ -19,7 +19,6 @@ namespace Valdara.Tests
         void Build(float height)
         {
             PlayerPrefs.SetFloat("DanmuFontSize", 20);
-            DanmuPaiBanTextMeshPro.DanmuPool.Clear();
             var go = new GameObject("Canvas");
             go.AddComponent<ValdaraDanmuDB>();
             canvas = go.AddComponent<DanmuCanvasManage>();

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +21,11 @@ namespace Valdara.Tests
             Directory.CreateDirectory(dir);
             Application.persistentDataPath = dir;
             Engine.Reset();
+            // 一次安装的进程内状态：账号、cookie、弹幕池、通用屏蔽词
+            typeof(UsersManage).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            LoginWebView.CookieDict = new Dictionary<string, string>();
+            DanmuPaiBanTextMeshPro.DanmuPool.Clear();
+            FilterWordManage.FilterWords = null;
         }
 
         public void Dispose()
