@@ -244,10 +244,10 @@ public class DanMuSender : MonoBehaviour
             }
             // Runs even after a cookie error, so reqmsg may be null or left over from an earlier
             // login.
-            cc.SendMsg(reqmsg);
-            // The handler is attached only after the login request is sent, so replies before that
-            // are not seen here.
+            // The handler is attached before the login request is sent, so a fast reply is not
+            // dropped.
             cc.OnReceiveMessageRaw = OnMsg;
+            cc.SendMsg(reqmsg);
         });
     }
 
@@ -403,8 +403,8 @@ public class DanMuSender : MonoBehaviour
                 // built.
                 cc.ConnectAsync(cts.Token).ContinueWith(_ => Task.Delay(new TimeSpan(0, 0, 1))).ContinueWith(_2 =>
                 {
-                    cc.SendMsg(reqmsg);
                     cc.OnReceiveMessageRaw = OnMsg;
+                    cc.SendMsg(reqmsg);
                 });
             }
             catch

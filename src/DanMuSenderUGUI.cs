@@ -96,8 +96,8 @@ public class DanMuSenderUGUI : MonoBehaviour
                             , LoginWebView.CookieDict["stk"], LoginWebView.CookieDict["ltkid"]);
             }
 
-            cc.SendMsg(reqmsg);
             cc.OnReceiveMessageRaw = OnMsg;
+            cc.SendMsg(reqmsg);
         });
     }
 
@@ -135,8 +135,8 @@ public class DanMuSenderUGUI : MonoBehaviour
                 cc.OnReceiveMessageRaw = null;
                 cc.Logout();
                 cc.ConnectAsync(cts.Token).Wait();
-                cc.SendMsg(reqmsg);
                 cc.OnReceiveMessageRaw = OnMsg;
+                cc.SendMsg(reqmsg);
             }
         }
         print(args.MessageBody);

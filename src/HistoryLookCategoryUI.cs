@@ -56,7 +56,7 @@ public class HistoryLookCategoryUI : MonoBehaviour
 		}
 		else
 		{
-			this.addCategory(name, url, setFontStyle);
+			this.addCategory(name, url, setFontStyle).transform.SetAsFirstSibling();
 		}
 	}
 

@@ -320,9 +320,10 @@ namespace UnityEngine
                 if (nested != null) { co.stack.Push(nested); continue; }
                 co.readyFrame = Time.frameCount + 1;
                 var w = y as WaitForSeconds;
-                if (w != null) { co.resumeAt = Time.realtimeSinceStartup + w.seconds; co.readyFrame = 0; }
+                // As in Unity, nothing but the end of this frame resumes in the frame that yielded.
+                if (w != null) co.resumeAt = Time.realtimeSinceStartup + w.seconds;
                 else if (y is WaitForEndOfFrame) { co.atEndOfFrame = true; co.readyFrame = endOfFrame ? Time.frameCount + 1 : Time.frameCount; }
-                else if (y is AsyncOperation || y is Coroutine) { co.waitOn = y; co.readyFrame = 0; }
+                else if (y is AsyncOperation || y is Coroutine) co.waitOn = y;
                 return;
             }
         }
@@ -377,7 +378,7 @@ namespace UnityEngine
             PointerUp(go, press, true);
             Frame();
         }
-        /// <summary>Drags from an object by (dx, dy) screen pixels over a few frames; an enabled ScrollRect above it scrolls.</summary>
+        /// <summary>Drags from an object by (dx, dy) screen pixels over a few paced frames; an enabled ScrollRect above it scrolls.</summary>
         public static void Drag(GameObject go, float dx, float dy, int frames = 10)
         {
             var press = PointerDown(go);
@@ -386,7 +387,7 @@ namespace UnityEngine
             {
                 Input.Move(new Vector3(dx / frames, dy / frames, 0));
                 if (scroll != null && scroll.isActiveAndEnabled) scroll.Scroll(dy / frames);
-                Frame();
+                RunFor(1 / 60f);
             }
             PointerUp(go, press, false);
             if (scroll != null && scroll.isActiveAndEnabled) scroll.Release();

@@ -111,7 +111,7 @@ sealed class ChatServer : IDisposable
             case "chatmessage":
                 if (c.Account == null)
                     break;
-                Say(c.Room, c.Account.Uid, c.Account.Nickname, c.Account.Level, Int(m, "col"), Get(m, "content"));
+                Say(c.Room, new StubData.ChatLine { Uid = c.Account.Uid, Nn = c.Account.Nickname, Level = c.Account.Level, Col = Int(m, "col"), Txt = Get(m, "content") });
                 Send(c, Msg("chatres", ("cd", data.ChatCooldown)));
                 break;
             case "chatmsgrep":
@@ -141,18 +141,17 @@ sealed class ChatServer : IDisposable
             catch { return; }
             foreach (var r in data.Rooms.Where(r => r.Chat.Count > 0))
             {
-                var line = r.Chat[i % r.Chat.Count];
-                Say(r.Id, line.Uid, line.Nn, line.Level, line.Col, line.Txt);
+                Say(r.Id, r.Chat[i % r.Chat.Count]);
             }
         }
     }
 
-    void Say(int room, int uid, string nn, int level, int col, string txt)
+    void Say(int room, StubData.ChatLine line)
     {
         var cid = Guid.NewGuid().ToString("N");
         lock (said) said.Add((room, cid));
-        Broadcast(room, Msg("chatmsg", ("rid", room), ("gid", data.FindRoom(room)?.Gid ?? 1), ("uid", uid), ("nn", nn),
-            ("level", level), ("cid", cid), ("txt", txt), ("col", col)));
+        Broadcast(room, Msg("chatmsg", ("rid", room), ("gid", data.FindRoom(room)?.Gid ?? 1), ("uid", line.Uid), ("nn", line.Nn),
+            ("level", line.Level), ("cid", cid), ("txt", line.Txt), ("col", line.Col), ("bnn", line.Bnn), ("bl", line.Bl)));
     }
 
     string Nickname(int uid) =>

@@ -6,7 +6,7 @@ namespace Valdara.Server;
 /// <summary>
 /// The data file (JSON, camelCase keys):
 ///   rooms:        [{id, name, host, online, cover (image URL), city, gid (chat group, default 1),
-///                   noServerConfig (room page leaves out server_config), chat: [{uid, nn, level, col, txt}]}]
+///                   noServerConfig (room page leaves out server_config), chat: [{uid, nn, level, col, txt, bnn, bl (fan badge)}]}]
 ///   categories:   [{directory (CategoryTagLoader key, e.g. "game"), name (word characters only), path
 ///                   (the category page, e.g. "/directory/game/LOL"), tags: [{name, rk, rooms: [room ids]}]
 ///                   (at least one), rooms: [room ids]}]
@@ -49,6 +49,8 @@ public class StubData
         public int Level { get; set; }
         public int Col { get; set; }
         public string Txt { get; set; }
+        public string Bnn { get; set; } = "";
+        public int Bl { get; set; }
     }
     public class Category
     {
