@@ -77,7 +77,6 @@ namespace Valdara.Tests
             Assert.Equal(new[] { "320x180", "320x180", "255x400", "" }, rooms.Select(r => Size(Cover(r))));
         }
 
-        // API出错隐藏整个区块的分支要改共享的data.json(error 0)，这里不测
         [Fact]
         public void BeautySectionsShowTheirRooms()
         {
@@ -89,6 +88,15 @@ namespace Valdara.Tests
                 tiles.Select(Card));
             Assert.Equal(new[] { "320x180", "255x400", "255x400", "320x180", "320x180", "255x400", "320x180" }, tiles.Select(t => Size(Cover(t))));
             Assert.Equal("   ", Card(roots[1].GetChild(1)));
+        }
+
+        [Fact]
+        public void BeautySectionHidesOnAnApiError()
+        {
+            Stub.Use(System.IO.File.ReadAllText("data.json").Replace("\"yanzhi\": { \"error\": 0", "\"yanzhi\": { \"error\": 1"));
+            Scenes.Register();
+            Engine.LoadScene(0);
+            Assert.True(Engine.RunUntil(() => !Go(Content + "YanZhi").activeSelf));
         }
 
         [Fact]
