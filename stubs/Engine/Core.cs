@@ -169,7 +169,7 @@ namespace UnityEngine
             if (worldPositionStays) position = world;
             if (was != gameObject.activeInHierarchy) Engine.ActiveChanged(gameObject, was);
         }
-        List<Transform> Siblings { get { return parentT != null ? parentT.children : Engine.RootTransforms(gameObject); } }
+        List<Transform> Siblings { get { return parentT != null ? parentT.children : Engine.Roots; } }
         public int GetSiblingIndex() { return Siblings.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {

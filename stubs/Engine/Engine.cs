@@ -127,7 +127,7 @@ namespace UnityEngine
         // ---- objects ----
         internal static void AddRoot(GameObject go) { roots.Add(go.transform); }
         internal static void RemoveRoot(GameObject go) { roots.Remove(go.transform); }
-        internal static List<Transform> RootTransforms(GameObject go) { return roots; }
+        internal static List<Transform> Roots { get { return roots; } }
 
         internal static void Added(Component c)
         {
