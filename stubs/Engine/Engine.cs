@@ -281,7 +281,6 @@ namespace UnityEngine
             if (!co.done) coroutines.Add(co);
             return co;
         }
-        internal static void StopCoroutines(MonoBehaviour owner) { foreach (var c in coroutines) if (c.owner == owner) c.done = true; }
         static void TickCoroutines()
         {
             foreach (var co in coroutines.ToList())
