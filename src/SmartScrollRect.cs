@@ -70,9 +70,10 @@ public class SmartScrollRect : MonoBehaviour
             InitialNextWindowCoroutine = null;
         }
 
-        // initialedWIndow must not be empty here; ContentChange adds window 0. The window loaded
-        // is the one after the last added, not crtWindowIndex.
-        int nextIndex = initialedWIndow[initialedWIndow.Count - 1] + 1;
+        // ContentChange adds window 0 only when a list has more than windowSize children, so for
+        // a shorter list the window loaded is window 0. Otherwise it is the one after the last
+        // added, not crtWindowIndex.
+        int nextIndex = initialedWIndow.Count == 0 ? 0 : initialedWIndow[initialedWIndow.Count - 1] + 1;
         int cacheStartIndex = nextIndex * windowSize;
 
         bool sendMsg = false;
@@ -163,6 +164,9 @@ public class SmartScrollRect : MonoBehaviour
     public void ContentReload()
     {
         contentLoaded = false;
+        // A reloaded list starts its windows afresh.
+        initialedWIndow.Clear();
+        needPreCache = true;
         if (InitialNextWindowCoroutine != null)
         {
             StopCoroutine(InitialNextWindowCoroutine);
@@ -171,8 +175,7 @@ public class SmartScrollRect : MonoBehaviour
     }
     /// <summary>
     /// Called per child while content is built. The first windowSize children load right away. When
-    /// child windowSize arrives, window 0 is packed and recorded, which InitialNextWindow relies
-    /// on.
+    /// child windowSize arrives, window 0 is packed and recorded.
     /// </summary>
     public void ContentChange(RoomItemUI ri,int i, int total)
     {

@@ -221,6 +221,32 @@ namespace Valdara.Tests
         }
 
         [Fact]
+        public void AReloadedListLoadsItsOwnWindowsAndAShortListScrolls()
+        {
+            // 历史：多房(56张)、乙房(29张)、射击(3张)
+            var ds = new DataService("valdaraDanmu.db");
+            ds._connection.Insert(new HistoryCategory { Name = "射击", Url = "/directory/game/sj", Time = 1 });
+            ds._connection.Insert(new HistoryCategory { Name = "乙房", Url = "/directory/game/yf", Time = 2 });
+            ds._connection.Insert(new HistoryCategory { Name = "多房", Url = "/directory/game/dv", Time = 3 });
+            Home();
+            var grid = Go(Grid).transform;
+            Texture Tex(int i) { return Cover(grid.GetChild(i)).texture; }
+            Assert.True(Engine.RunUntil(() => grid.childCount == 56));
+            Engine.Drag(grid.GetChild(0).gameObject, 0, 3000);
+            Assert.True(Engine.RunUntil(() => Tex(28) != null && Enumerable.Range(28, 28).All(i => Tex(i) == Tex(28))));
+            var old = Enumerable.Range(0, 56).Select(Tex).ToList();
+
+            Engine.Click(Go("/Canvas/Rooms/History/CategoryItem(Clone)[1]"));
+            Assert.True(Engine.RunUntil(() => grid.childCount == 29 && Tex(0) != null && !old.Contains(Tex(0))));
+            Engine.Drag(grid.GetChild(0).gameObject, 0, 3000);
+            Assert.True(Engine.RunUntil(() => Tex(28) != null && !old.Contains(Tex(28))));
+
+            Engine.Click(Go("/Canvas/Rooms/History/CategoryItem(Clone)[2]"));
+            Assert.True(Engine.RunUntil(() => grid.childCount == 3));
+            Engine.Drag(grid.GetChild(0).gameObject, 0, 300);
+        }
+
+        [Fact]
         public void ClickingARoomCardOpensThatRoom()
         {
             Home();
