@@ -87,26 +87,24 @@ public class DanMuSender : MonoBehaviour
     {
         var msg = new ChatMessage(DanMuInputField.text, devid, userid);
         cc.SendMsg(msg);
-        DanMuInputField.text = string.Empty;
         var eventName = "SendDM";
         var eventData = new Dictionary<string, object>();
         eventData.Add("userid", userid);
-        // Send() has already cleared the input field, so the logged content is whatever the field
-        // holds now, not the sent text.
         eventData.Add("ctn", DanMuInputField.text);
         Analytics.CustomEvent(eventName, eventData);
+        DanMuInputField.text = string.Empty;
     }
     public void Send(int times)
     {
-        StartCoroutine(_Send(times));
         var eventName = "SendDM";
         var eventData = new Dictionary<string, object>();
         eventData.Add("userid", userid);
-        // Logged before _Send clears the field, since StartCoroutine runs the coroutine up to its
-        // first yield at once.
+        // Logged before StartCoroutine, which runs _Send up to its first yield at once and so
+        // clears the field.
         eventData.Add("ctn", DanMuInputField.text);
         eventData.Add("times", times);
         Analytics.CustomEvent(eventName, eventData);
+        StartCoroutine(_Send(times));
     }
     System.Collections.IEnumerator _Send(int times)
     {
@@ -524,9 +522,9 @@ public class DanMuSender : MonoBehaviour
     {
         public ChatMessage(string ctn, string dy, string sender) : base("chatmessage", MsgType.ClientToServer)
         {
-            // Values are put into the STT text unescaped, so a '/' or '@' in ctn changes the
-            // fields that get parsed.
-            Datas = STT.Deserialize($"type@=chatmessage/content@={ctn}/col@=0/dy@={dy}/sender@={sender}/pid@=/ifs@=0/nc@=0/rev@=0/");
+            // The content is set after parsing, so the serializer escapes any '/' or '@' in it.
+            Datas = STT.Deserialize($"type@=chatmessage/content@=/col@=0/dy@={dy}/sender@={sender}/pid@=/ifs@=0/nc@=0/rev@=0/");
+            Datas["content"] = ctn;
         }
     }
 

@@ -218,7 +218,8 @@ public class DanMuSenderUGUI : MonoBehaviour
     {
         public ChatMessage(string ctn, string dy, string sender) : base("chatmessage", MsgType.ClientToServer)
         {
-            Datas = STT.Deserialize($"type@=chatmessage/content@={ctn}/col@=0/dy@={dy}/sender@={sender}/pid@=/ifs@=0/nc@=0/rev@=0/");
+            Datas = STT.Deserialize($"type@=chatmessage/content@=/col@=0/dy@={dy}/sender@={sender}/pid@=/ifs@=0/nc@=0/rev@=0/");
+            Datas["content"] = ctn;
         }
     }
 }

@@ -65,7 +65,7 @@ sealed class ChatServer : IDisposable
             {
                 buffer.AddRange(bytes.Take(n));
                 foreach (var text in ValdaraFrame.Unpack(buffer))
-                    if (!Handle(c, STTSerializer.Deserialize(text)))
+                    if (!Handle(c, Flat(text)))
                         return;
             }
         }
@@ -182,6 +182,15 @@ sealed class ChatServer : IDisposable
         foreach (var (key, value) in fields)
             msg.Datas[key] = value;
         return msg;
+    }
+
+    /// <summary>A client's message read flat, each value unescaped once, so a '@' in a comment stays text.</summary>
+    static Dictionary<string, object> Flat(string text)
+    {
+        var m = new Dictionary<string, object>();
+        foreach (var kv in text.Split('/', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split("@=", 2)))
+            m.TryAdd(kv[0], kv.Length > 1 ? kv[1].ParamDecode() : "");
+        return m;
     }
 
     static string Get(Dictionary<string, object> m, string key) => m.TryGetValue(key, out var v) ? v.ToString() : "";

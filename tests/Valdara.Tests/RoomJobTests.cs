@@ -287,6 +287,17 @@ namespace Valdara.Tests
         }
 
         [Fact]
+        public void SentCommentKeepsItsSlash()
+        {
+            UsersManage.Instance.Add(SignIn("alice", "pw1"));
+            Open(2001);
+            Connect();
+            Engine.Type(Go(SendPanel + "Bar/Input"), "比分1/2");
+            Engine.Click(Go(SendPanel + "Bar/Send"));
+            WaitFor("爱丽丝:比分1/2");
+        }
+
+        [Fact]
         public void ReportBlockAndAutoBanShowTheirTips()
         {
             UsersManage.Instance.Add(SignIn("alice", "pw1"));
@@ -333,9 +344,9 @@ namespace Valdara.Tests
 
             Assert.True(Engine.RunUntil(() => sender.useridInt == 7001, 8));
             Engine.RunFor(0.2f);
-            Engine.Type(input.gameObject, "界面发送");
+            Engine.Type(input.gameObject, "界面/发送");
             sender.Send();
-            Assert.Equal(Color.white, WaitFor("界面发送").txt.color);
+            Assert.Equal(Color.white, WaitFor("界面/发送").txt.color);
         }
 
         [Fact]
