@@ -15,8 +15,7 @@ public class HotImageDataProvider : CardSliderDataProvider
 
     IEnumerator work()
     {
-        long epoch = (System.DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / 10000000L;
-        string api = "https://capi.douyucdn.cn/api/v1/getbigDataRoom?aid=android1&client_sys=android&time=" + epoch.ToString() + "&token=YOUR_TOKEN&auth=YOUR_AUTH";
+        string api = ValdaRaUIAPI.MainHotUrl();
         UnityWebRequest req = UnityWebRequest.Get(api);
         yield return req.Send();
         if (req.isError)

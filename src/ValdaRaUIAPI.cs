@@ -17,6 +17,16 @@ public class ValdaRaUIAPI
     public string MainYanZhiUrl = "https://apiv2.douyucdn.cn/live/home/custom?chan_id=121&client_sys=android";
 
     public string MainRollImgUrl = "https://capi.douyucdn.cn/api/v1/slide/6?version=2.53&client_sys=android";
+
+    /// <summary>
+    /// 热门房间列表，time为当前的Unix秒
+    /// </summary>
+    public static string MainHotUrl()
+    {
+        long epoch = (System.DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / 10000000L;
+        string api = "https://capi.douyucdn.cn/api/v1/getbigDataRoom?aid=android1&client_sys=android&time=" + epoch.ToString() + "&token=YOUR_TOKEN&auth=YOUR_AUTH";
+        return api;
+    }
  
     private TaskFactory tf = new TaskFactory();
 

@@ -360,7 +360,7 @@ namespace Valdara.Tests
             Stub.Ensure();
             var room = "https://www.valdara.com/live/room/info/2001".ToEntityAsync<RoomsEntity>();
             Assert.Equal("0 2001 测试房间 主播甲", room.error + " " + room.data.room_id + " " + room.data.room_name + " " + room.data.nickname);
-            var hot = "https://capi.douyucdn.cn/api/v1/getbigDataRoom".ToEntityListAsync<RoomsEntity>();
+            var hot = ValdaRaUIAPI.MainHotUrl().ToEntityListAsync<RoomsEntity>();
             Assert.Equal(new[] { "测试房间", "第二个房间", "没有配置" }, hot.data.Select(r => r.room_name));
             Assert.Equal("主播甲", (await "https://www.valdara.com/live/room/info/2001".ToEntityAsync_Task<RoomsEntity>(CancellationToken.None)).data.nickname);
             Assert.Null(await "https://www.valdara.com:1/x".ToEntityAsync_Task<RoomsEntity>(CancellationToken.None));
