@@ -217,6 +217,7 @@ public static class Scenes
         Add<Image>(words);
         words.InputField = New<TMP_InputField>("Input", words.transform);
         Btn("Apply", words.transform, words.ApplyInput);
+        Btn("ShowFilterWords", u, words.Show);
 
         // 发送面板:对话框盖住连接遮罩和输入栏,遮罩盖住输入栏,遮罩的UITop先加
         var send = Rt("SendPanel", u);

@@ -210,8 +210,7 @@ namespace Valdara.Tests
             WaitFor("你好");
 
             AddFilter("BanUserName", "路人乙");
-            var words = Go("/Canvas/UI/FilterWords").GetComponent<FilterWordManage>();
-            words.Show();
+            Engine.Click(Go("/Canvas/UI/ShowFilterWords"));
             Engine.Type(Go("/Canvas/UI/FilterWords/Input"), "你");
             Engine.Click(Go("/Canvas/UI/FilterWords/Apply"));
             Assert.True(NoneShown(2));
