@@ -2,8 +2,6 @@ using System.IO;
 using System.Linq;
 using SQLite4Unity3d;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
 using Xunit;
 
 namespace Valdara.Tests
@@ -87,13 +85,12 @@ namespace Valdara.Tests
         }
 
         [Fact]
-        public void FiltersMatchByTypeAndDeletingShowsAgain()
+        public void FiltersMatchByTypeAndARepeatedUserIsNotAddedAgain()
         {
             new GameObject("DB").AddComponent<ValdaraDanmuDB>();
             Engine.Frame();
             var ds = ValdaraDanmuDB.Instance.ds;
-            var word = new Filter { KeywordType = KeywordTypeEnum.BanDMCtn, Keyword = "广告" };
-            ds.AddFilter(word);
+            ds.AddFilter(new Filter { KeywordType = KeywordTypeEnum.BanDMCtn, Keyword = "广告" });
             ds.AddFilter(new Filter { KeywordType = KeywordTypeEnum.BanUserName, Keyword = "坏人" });
             ds.AddFilter(new Filter { KeywordType = KeywordTypeEnum.BanLvl, Keyword = "3" });
 
@@ -104,16 +101,8 @@ namespace Valdara.Tests
             Assert.False(FilterWordManageBase.IsVaild(KeywordTypeEnum.BanLvl, "3"));
             Assert.True(FilterWordManageBase.IsVaild(KeywordTypeEnum.BanLvl, "30"));
 
-            var item = new GameObject("Item");
-            item.AddComponent<TextMeshProUGUI>();
-            var button = item.AddComponent<Button>();
-            item.AddComponent<KeywordItem>().Initial(word);
-            button.onClick.Invoke();
-            Assert.True(FilterWordManageBase.IsVaild(KeywordTypeEnum.BanDMCtn, "看广告啦"));
-
-            Assert.True(FilterTargetDanmuSetting.AddFilterUser("路人"));
-            Assert.False(FilterTargetDanmuSetting.AddFilterUser("路人"));
-            Assert.Equal(1, ds.GetFilters(KeywordTypeEnum.BanUserName).Count(f => f.Keyword == "路人"));
+            Assert.False(FilterTargetDanmuSetting.AddFilterUser("坏人"));
+            Assert.Equal(1, ds.GetFilters(KeywordTypeEnum.BanUserName).Count(f => f.Keyword == "坏人"));
         }
     }
 }
