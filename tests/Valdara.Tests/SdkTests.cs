@@ -40,6 +40,7 @@ namespace Valdara.Tests
             Assert.Equal(0, msg.level);
             Assert.Equal(2, msg.col);
             Assert.Equal(1, msg.rg);
+            Assert.Equal("甲@乙", new ChatMessage(Parse("txt@=甲@A乙/")).txt);
         }
 
         [Fact]

@@ -111,7 +111,9 @@ namespace Valdara.SDK
                     continue;
                 }
                 //判断是否为数组内容
-                if (value.Contains("@A"))
+                // Only a nested entry holds an escaped "@=" ("@A="); a plain value with '@' has "@A"
+                // alone and stays text.
+                if (value.Contains("@A="))
                 {
                     value = value.ParamDecode();
                     var newDic = Deserialize(value);
