@@ -41,6 +41,7 @@ namespace Valdara.Tests
             Assert.Equal(2, msg.col);
             Assert.Equal(1, msg.rg);
             Assert.Equal("甲@乙", new ChatMessage(Parse("txt@=甲@A乙/")).txt);
+            Assert.Equal(4294967296L, new LoginResponse(Parse("sessionid@=4294967296/")).sessionid);
         }
 
         [Fact]

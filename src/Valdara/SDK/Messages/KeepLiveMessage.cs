@@ -19,7 +19,7 @@ namespace Valdara.SDK.Messages
             get
             {
                 // -1 marks a missing tick.
-                return GetValue("tick", -1);
+                return GetValue("tick", -1L);
             }
             set
             {

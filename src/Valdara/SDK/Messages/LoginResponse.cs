@@ -61,9 +61,8 @@ namespace Valdara.SDK.Messages
         {
             get
             {
-                // The default 0 is an int, so the stored value is converted to int first; a
-                // session id past int range reads as 0.
-                return GetValue("sessionid", 0);
+                // The default 0L is a long, so a session id past int range is read in full.
+                return GetValue("sessionid", 0L);
             }
             set
             {
