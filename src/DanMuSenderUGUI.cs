@@ -29,9 +29,8 @@ public class DanMuSenderUGUI : MonoBehaviour
     {
         Instance = this;
 
-        // Connects only if a username cookie exists; reading the key throws if it was never
-        // stored.
-        if (!string.IsNullOrEmpty(LoginWebView.CookieDict["username"]))
+        // Connects only if a username cookie exists; a user who never signed in has none.
+        if (LoginWebView.CookieDict.ContainsKey("username") && !string.IsNullOrEmpty(LoginWebView.CookieDict["username"]))
         {
             DanmuCanvasManage.Instance.WhenRoomIdGeted = (roomid) =>
             {
@@ -67,8 +66,8 @@ public class DanMuSenderUGUI : MonoBehaviour
     {
         string ip = string.Empty;
         string port = string.Empty;
-        // Looks up the server on every connect; if nothing is found port stays empty and int.Parse
-        // throws.
+        // Looks up the server on every connect; if nothing is found port stays empty and no client
+        // is made.
         yield return GetServer(roomId, (_ip, _port) =>
         {
             ip = _ip;
@@ -76,6 +75,10 @@ public class DanMuSenderUGUI : MonoBehaviour
         });
 
         print(ip + "   " + port);
+        if (string.IsNullOrEmpty(port))
+        {
+            yield break;
+        }
         cc = new ValdaraClient(ip, int.Parse(port));
         cc.OnError += OnError;
 
@@ -171,11 +174,14 @@ public class DanMuSenderUGUI : MonoBehaviour
             {
                 var servers = WWW.UnEscapeURL(m.Groups[1].Value);
                 var matches = getIpPortRegex.Matches(servers);
-                // With no ip/port matches Count is 0 and the modulo throws.
-                var randomServe = r.Next() % matches.Count;
-                var server = matches[randomServe].Groups[1].Value;
-                var port = matches[randomServe].Groups[2].Value;
-                IpPortGet(server, port);
+                // A config with no ip/port pairs gives no server, as a page without one does.
+                if (matches.Count > 0)
+                {
+                    var randomServe = r.Next() % matches.Count;
+                    var server = matches[randomServe].Groups[1].Value;
+                    var port = matches[randomServe].Groups[2].Value;
+                    IpPortGet(server, port);
+                }
             }
         }
     }

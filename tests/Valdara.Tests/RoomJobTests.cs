@@ -325,10 +325,8 @@ namespace Valdara.Tests
             Assert.Equal("", Tip);
         }
 
-        [Fact]
-        public void UguiSenderConnectsForTheRoomAndSendsItsInput()
+        static DanMuSenderUGUI Ugui()
         {
-            LoginWebView.CookieDict = UsersManage.ParseCookie(SignIn("alice", "pw1"));
             Open(2001);
             var canvas = Go("/Canvas");
             // 它的Start要在DanmuCanvasManage.Start给出房间号之前接上回调
@@ -340,12 +338,43 @@ namespace Valdara.Tests
             sender.DanMuInputField = input;
             Engine.Frame();
             manage.enabled = true;
+            return sender;
+        }
+
+        [Fact]
+        public void UguiSenderConnectsForTheRoomAndSendsItsInput()
+        {
+            LoginWebView.CookieDict = UsersManage.ParseCookie(SignIn("alice", "pw1"));
+            var sender = Ugui();
 
             Assert.True(Engine.RunUntil(() => sender.useridInt == 7001, 8));
             Engine.RunFor(0.2f);
-            Engine.Type(input.gameObject, "界面/发送");
+            Engine.Type(sender.DanMuInputField.gameObject, "界面/发送");
             sender.Send();
             Assert.Equal(Color.white, WaitFor("界面/发送").txt.color);
+        }
+
+        [Fact]
+        public void UguiSenderWithoutSignInOrServerThrowsNothing()
+        {
+            Stub.Use(File.ReadAllText("data.json").Replace("[ { \"ip\": \"danmu.valdara.com\", \"port\": 8601 } ]", "[]"));
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                // 没登录过，没有username
+                Ugui();
+                // 房间页的server_config里没有服务器
+                LoginWebView.CookieDict = UsersManage.ParseCookie(SignIn("alice", "pw1"));
+                Ugui();
+                Engine.RunFor(1);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.DoesNotContain("Exception", output.ToString());
         }
 
         [Fact]
