@@ -351,14 +351,15 @@ public class DanMuSender : MonoBehaviour
             else
             {
                 // Whole seconds left, e.g. cd 3 started at 10.2 s reads 3 until 11.2 s, 2, 1, then
-                // 0 at 13.2 s, which hides the mask and clears the trigger.
+                // 0 at 13.2 s (or less after cd 0 or a long frame), which hides the mask and clears
+                // the trigger.
                 var remainTime = cdTime - (int)(Time.realtimeSinceStartup - startCdTime);
                 // Skips the first frames while no whole second has passed, so the label set at
                 // start stays.
                 if (remainTime < cdTime)
                 {
                     DmSendBtnCDMask.GetComponentInChildren<TextMeshProUGUI>().text = remainTime.ToString();
-                    if (remainTime == 0)
+                    if (remainTime <= 0)
                     {
                         DmSendBtnCDMask.SetActive(false);
                         SendDanmuCDTrigger = false;

@@ -286,6 +286,20 @@ namespace Valdara.Tests
         }
 
         [Fact]
+        public void CooldownZeroClearsTheMask()
+        {
+            Stub.Use(File.ReadAllText("data.json").Replace("\"chatCooldown\": 2", "\"chatCooldown\": 0"));
+            UsersManage.Instance.Add(SignIn("alice", "pw1"));
+            Open(2001);
+            Connect();
+            Engine.Type(Go(SendPanel + "Bar/Input"), "零");
+            Engine.Click(Go(SendPanel + "Bar/Send"));
+            var mask = Go(SendPanel + "Bar/CDMask");
+            Assert.True(Engine.RunUntil(() => mask.activeSelf, 3));
+            Assert.True(Engine.RunUntil(() => !mask.activeSelf, 3), Text(SendPanel + "Bar/CDMask/Text"));
+        }
+
+        [Fact]
         public void SentCommentKeepsItsSlash()
         {
             UsersManage.Instance.Add(SignIn("alice", "pw1"));
