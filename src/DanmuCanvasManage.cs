@@ -61,11 +61,13 @@ public class DanmuCanvasManage : MonoBehaviour
     if (WhenRoomIdGeted != null) WhenRoomIdGeted(RoomInfoManage.RoomId);
     cts = new CancellationTokenSource();
     var t = cc.ConnectAsync(cts.Token);
-    // Runs after the connect task ends, even when it failed, so Login is tried either way.
+    // Runs after the connect task ends; a failed connect stops here, so Login and JoinGroup go
+    // only to a connected client.
     t.ContinueWith((a) =>
     {
       if (a.Exception != null)
       {
+        return;
       }
       cc.Login(roomid);
       cc.JoinGroup(-9999);
