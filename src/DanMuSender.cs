@@ -214,7 +214,7 @@ public class DanMuSender : MonoBehaviour
 
         // Connect, then wait about one second before logging in; the continuations run on pool
         // threads, so only flags are set here and Update does the Unity work.
-        cc.ConnectAsync(cts.Token).ContinueWith(_ => Task.Delay(new TimeSpan(0, 0, 1))).ContinueWith(_2 =>
+        cc.ConnectAsync(cts.Token).ContinueWith(_ => Task.Delay(new TimeSpan(0, 0, 1))).Unwrap().ContinueWith(_2 =>
         {
             var info = UsersManage.Instance.GetFirstEnableUser();
             // Uses the first enabled saved account; any missing cookie key throws
@@ -400,7 +400,7 @@ public class DanMuSender : MonoBehaviour
                 cc.Logout();
                 // Reuses the last login request, so its rt and vk stay those from when it was
                 // built.
-                cc.ConnectAsync(cts.Token).ContinueWith(_ => Task.Delay(new TimeSpan(0, 0, 1))).ContinueWith(_2 =>
+                cc.ConnectAsync(cts.Token).ContinueWith(_ => Task.Delay(new TimeSpan(0, 0, 1))).Unwrap().ContinueWith(_2 =>
                 {
                     cc.OnReceiveMessageRaw = OnMsg;
                     cc.SendMsg(reqmsg);

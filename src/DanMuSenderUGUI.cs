@@ -83,7 +83,7 @@ public class DanMuSenderUGUI : MonoBehaviour
         cc.OnError += OnError;
 
 
-        cc.ConnectAsync(cts.Token).ContinueWith(_ => Task.Delay(new TimeSpan(0, 0, 1))).ContinueWith(_2 =>
+        cc.ConnectAsync(cts.Token).ContinueWith(_ => Task.Delay(new TimeSpan(0, 0, 1))).Unwrap().ContinueWith(_2 =>
         {
             // With no cookies reqmsg stays unset, yet SendMsg below still runs.
             if (LoginWebView.CookieDict.Count == 0)
