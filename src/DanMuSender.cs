@@ -223,6 +223,7 @@ public class DanMuSender : MonoBehaviour
             {
                 print("login Fail!!!!! No Cookie");
                 needLoginErrorTrigger = true;
+                return;
             }
             else
             {
@@ -238,10 +239,9 @@ public class DanMuSender : MonoBehaviour
                 {
                     print("login Fail!!!!! Cookie Error");
                     needLoginErrorTrigger = true;
+                    return;
                 }
             }
-            // Runs even after a cookie error, so reqmsg may be null or left over from an earlier
-            // login.
             // The handler is attached before the login request is sent, so a fast reply is not
             // dropped.
             cc.OnReceiveMessageRaw = OnMsg;
