@@ -70,7 +70,7 @@ public class DanMuSender : MonoBehaviour
     readonly Regex getServerConfigRegex = new Regex(@"server_config\"":\""([^\""]*)\""");
     /// <summary>
     /// Each match yields a quoted ip in group 1 and an all-digit port in group 2, so
-    /// int.Parse(port) in Connect can only fail when nothing was found.
+    /// int.Parse(port) in Connect, which runs only once a server was found, does not fail.
     /// </summary>
     readonly Regex getIpPortRegex = new Regex(@"ip\"":\""([^\""]*)\"",\""port\"":\""(\d+)\""");
     System.Random r = new System.Random();
@@ -199,7 +199,7 @@ public class DanMuSender : MonoBehaviour
     public System.Collections.IEnumerator Connect(string roomId)
     {
         // The server address is fetched once and reused on reconnects; a failed lookup leaves ip
-        // empty and int.Parse below throws.
+        // empty and counts as a connect error, so Update connects again.
         if (string.IsNullOrEmpty(ip))
         {
             yield return GetServer(roomId, (_ip, _port) =>
@@ -207,6 +207,11 @@ public class DanMuSender : MonoBehaviour
                 ip = _ip;
                 port = _port;
             });
+        }
+        if (string.IsNullOrEmpty(ip))
+        {
+            errorTrigger = true;
+            yield break;
         }
 
         cc = new ValdaraClient(ip, int.Parse(port));
@@ -449,12 +454,14 @@ public class DanMuSender : MonoBehaviour
             {
                 var regSix = WWW.UnEscapeURL(m.Groups[1].Value);
                 var matches = getIpPortRegex.Matches(regSix);
-                // Picks one listed server at random; with no matches Count is 0 and the modulo
-                // throws.
-                var randomServe = r.Next() % matches.Count;
-                var server = matches[randomServe].Groups[1].Value;
-                var port = matches[randomServe].Groups[2].Value;
-                IpPortGet(server, port);
+                // Picks one listed server at random; with no matches no server is found.
+                if (matches.Count > 0)
+                {
+                    var randomServe = r.Next() % matches.Count;
+                    var server = matches[randomServe].Groups[1].Value;
+                    var port = matches[randomServe].Groups[2].Value;
+                    IpPortGet(server, port);
+                }
             }
             else
             {
