@@ -47,7 +47,11 @@ public class DanMuSenderUGUI : MonoBehaviour
     {
         var msg = new ChatMessage(DanMuInputField.text, devid, userid);
         print(STT.Serialize(msg));
-        cc.SendMsg(msg);
+        // No client exists before a connect has found the server, e.g. without a login cookie.
+        if (cc != null)
+        {
+            cc.SendMsg(msg);
+        }
 
     }
 
