@@ -150,9 +150,8 @@ public class DanmuCanvasManage : MonoBehaviour
     if (connectReady)
     {
       var sendRange = (keepliveData.SendKeepLiveTime - keepliveData.ReceiveKeepLiveTime);
-      // Seconds is only the seconds part of the span, not total seconds, so gaps of a minute or
-      // more wrap around.
-      var sendSec = sendRange.Seconds;
+      // Total seconds, so gaps of a minute or more count in full.
+      var sendSec = sendRange.TotalSeconds;
       if (sendSec - cc.KeepLiveSendInterval >= 3)
       {
         print("超过>=3秒没有收到服务器keeplive响应了" + keepliveData.SendKeepLiveTime + "  " + keepliveData.ReceiveKeepLiveTime);

@@ -30,7 +30,7 @@ namespace Valdara.SDK.Messages
         /// <summary>
         /// 当前累计酬勤点数
         /// </summary>
-        public int hits => GetValue("hits", 1);
+        public int hits => GetValue("hits", 0);
         /// <summary>
         /// 购买用户的等级
         /// </summary>
