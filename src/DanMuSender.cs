@@ -468,11 +468,13 @@ public class DanMuSender : MonoBehaviour
                 // Fallback when the page has no server_config: ip/port pairs are read straight
                 // from the room info API.
                 url = $"https://apiv2.douyucdn.cn/live/room/info/{roomid}?client_sys={"android"}";
+                req.Dispose();
                 req = UnityWebRequest.Get(url);
                 yield return req.Send();
                 if (req.isError)
                 {
                     print(req.error);
+                    req.Dispose();
                     yield break;
                 }
                 html = req.downloadHandler.text;
@@ -487,6 +489,7 @@ public class DanMuSender : MonoBehaviour
                 }
             }
         }
+        req.Dispose();
     }
     public static string GetTimeStamp()
     {

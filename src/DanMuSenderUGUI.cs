@@ -188,6 +188,7 @@ public class DanMuSenderUGUI : MonoBehaviour
                 }
             }
         }
+        req.Dispose();
     }
     public static string GetTimeStamp()
     {
