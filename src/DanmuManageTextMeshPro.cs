@@ -99,7 +99,8 @@ public class DanmuManageTextMeshPro : MonoBehaviour,IPointerDownHandler,IPointer
       txt = this.GetComponent<TextMeshProUGUI>();
     }
     txt.enabled = true;
-    txt.fontSize = (int)(txt.fontSize * sizeScale);
+    // Set here, since Start runs only after the first Initial and Fire.
+    txt.fontSize = FontSize * sizeScale;
     //增加粉牌等级显示
     if (IsShowFansPai && msg.bnn != string.Empty)
     {

@@ -82,6 +82,7 @@ namespace Valdara.Tests
             var a = Say(1, "abcd");
             for (int i = 0; i < 500 && !a.IsAllShow; i++) Engine.Frame();
             Assert.True(a.IsAllShow);
+            Assert.Equal(a.txt.preferredWidth, a.Width);
 
             Assert.True(Say(2, "abcdefghij").IsHide);
             var slower = Say(3, "ab");
