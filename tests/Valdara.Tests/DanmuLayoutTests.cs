@@ -76,7 +76,7 @@ namespace Valdara.Tests
         }
 
         [Fact]
-        public void ShownLineTakesOnlyASlowerComment()
+        public void ShownLineTakesOnlyACommentThatCannotCatchUp()
         {
             Build(30);
             var a = Say(1, "abcd");
@@ -88,6 +88,9 @@ namespace Valdara.Tests
             var slower = Say(3, "ab");
             Assert.False(slower.IsHide);
             Assert.Equal(a.transform.localPosition.y, slower.transform.localPosition.y);
+            // 一样快的追不上
+            Assert.True(Engine.RunUntil(() => slower.IsAllShow, 5));
+            Assert.False(Say(4, "cd").IsHide);
         }
     }
 }
