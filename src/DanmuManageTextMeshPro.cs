@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// TextMeshPro comment that moves a fixed step per frame and opens the filter panel on a long
+/// TextMeshPro comment that moves at a fixed speed and opens the filter panel on a long
 /// press.
 /// </summary>
 public class DanmuManageTextMeshPro : MonoBehaviour,IPointerDownHandler,IPointerUpHandler
@@ -64,8 +64,8 @@ public class DanmuManageTextMeshPro : MonoBehaviour,IPointerDownHandler,IPointer
   {
     if (isStart)
     {
-      // Moves a fixed step per frame, not per elapsed time, so the speed follows the frame rate.
-      anchoredPositionCache = anchoredPositionCache + new Vector2(addXEachFrame, 0);
+      // The step is scaled by the frame's time, so the speed holds at any frame rate.
+      anchoredPositionCache = anchoredPositionCache + new Vector2(addXEachFrame * Time.deltaTime * 60f, 0);
       RectTransform.anchoredPosition = anchoredPositionCache;
       X = anchoredPositionCache.x;
       if (anchoredPositionCache.x - HideX < 1)
@@ -138,9 +138,9 @@ public class DanmuManageTextMeshPro : MonoBehaviour,IPointerDownHandler,IPointer
     V = (danmuStartX - HideX) * timeFactor;
     X = danmuStartX;
     IsHide = false;
-    //每帧移动距离为速度除以60
+    //每1/60秒移动距离为速度除以60
     addXEachFrame = -1f * V / 60f;
-    // Max with -5 caps the step at 5 pixels a frame, so fast comments scroll slower than V says.
+    // Max with -5 caps the step at 5 pixels per 1/60 s, so fast comments scroll slower than V says.
     addXEachFrame = Mathf.Max(addXEachFrame, -5);
   }
   public void Fire(Vector2 startPosi)

@@ -162,7 +162,7 @@ public static class Scenes
     {
         New<ValdaraDanmuDB>("DB");
         New<MySeceneManage>("SceneManage").CurrentSeceneName = "Room";
-        // 弹幕每帧移动固定距离,按60帧设计
+        // 弹幕一直在滚动,按60帧渲染
         var cam = Node("Camera");
         var render = Add<CameraRenderManage>(cam);
         render.renderCam = Add<Camera>(cam);

@@ -80,8 +80,13 @@ namespace Valdara.Tests
         {
             Build(30);
             var a = Say(1, "abcd");
-            for (int i = 0; i < 500 && !a.IsAllShow; i++) Engine.Frame();
-            Assert.True(a.IsAllShow);
+            // 30帧时也每秒走V
+            Application.targetFrameRate = 30;
+            var x = a.transform.localPosition.x;
+            Engine.RunFor(0.5f);
+            Assert.InRange(x - a.transform.localPosition.x, a.V * 0.4f, a.V * 0.7f);
+            Application.targetFrameRate = -1;
+            Assert.True(Engine.RunUntil(() => a.IsAllShow, 5));
             Assert.Equal(a.txt.preferredWidth, a.Width);
 
             Assert.True(Say(2, "abcdefghij").IsHide);
