@@ -143,12 +143,12 @@ public class DanmuPaiBan : MonoBehaviour
     }
 
     var danmuManage = danmuObject.GetComponent<DanmuManage>();
+    // Taken from the prefab's time each time, before Initial works out V, so reuse does not
+    // compound the speed.
+    danmuManage.time = DanmuPrefab.GetComponent<DanmuManage>().time * danmuSpeed;
     // col indexes DanMuColor directly, so a col beyond the array throws.
     danmuManage.Initial(chatMsg.txt, DanMuColor[chatMsg.col],
       danmuStartPosiX, danmuFinalPosiX, 1);
-    // time is multiplied by the speed each time the object is reused, so the factor compounds on
-    // pooled objects.
-    danmuManage.time *= danmuSpeed;
     float pointY;
 
     int start = 0;

@@ -188,10 +188,13 @@ namespace Valdara.Tests
             prefab.txt = paiBan.DanmuPrefab.AddComponent<Text>();
             prefab.time = 8;
             paiBan.DanMuColor = new[] { Color.white, Color.red, Own };
+            paiBan.SpeedChange(0.5f);
 
             DanmuManage d = null;
             Assert.True(Engine.RunUntil(() => (d = root.GetComponentsInChildren<DanmuManage>().FirstOrDefault(c => c.txt.text == "666")) != null, 5));
             Assert.Equal(Own, d.txt.color);
+            // 速度0.5：12秒走完全程
+            Assert.Equal(2 * paiBan.danmuStartPosiX + d.Width, d.V * 12, 1);
             Engine.RunFor(0.2f);
             Assert.True(d.X < paiBan.danmuStartPosiX);
         }
