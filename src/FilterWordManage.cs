@@ -46,8 +46,8 @@ public class FilterWordManage : MonoBehaviour
         for (int i = 0; i < FilterWordsStr.Length; i++)
         {
             var ch = FilterWordsStr[i];
-            // '\r' is kept inside words here; IsVaild trims each word before matching.
-            if (ch == '\n' || ch == ' ' || ch == '　')
+            // Splits on the same characters as ApplyInput, so a Windows blank line adds no word.
+            if (ch == '\n' || ch == '\r' || ch == ' ' || ch == '　')
             {
                 if (words.Length > 0)
                 {

@@ -202,6 +202,9 @@ namespace Valdara.Tests
         [Fact]
         public void FilteredCommentsStayHiddenUntilTheFilterRowIsDeleted()
         {
+            // 存下的屏蔽词带Windows换行和空行
+            PlayerPrefs.SetInt("DBInit", 1);
+            PlayerPrefs.SetString(FilterWordManage.FilterWordsKey, "广告\r\n\r\n刷屏");
             Open(2004);
             AddFilter("BanDMCtn", "66");
             AddFilter("BanLvl", "12");
