@@ -228,7 +228,7 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
     danmuManage.time = danmuManage.time_normal * danmuSpeed;
     danmuManage.Initial(chatMsg, color, isFriend, danmuStartPosiX, danmuFinalPosiX, 1);
     //防止之前框内的弹幕被新弹幕顶掉后 再被释放 
-    if (danmuManage.ArrangeLineSlotIndex != 0)
+    if (danmuManage.ArrangeLineSlotIndex >= 0)
     {
       if (LineDanmuDict.ContainsKey(danmuManage.ArrangeLineSlotIndex))
         if (LineDanmuDict[danmuManage.ArrangeLineSlotIndex] == danmuManage)
