@@ -293,9 +293,10 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
           return;
         }
       }
-      // Only the last line's state is kept, not whether any line was free.
-      hasNoObstruct = isNowLineAllShow;
-      if (diff < minDiff)
+      // Set once any line has fully shown its comment; lines still showing one entering have
+      // no overlap value and are not chosen as best.
+      hasNoObstruct |= isNowLineAllShow;
+      if (isNowLineAllShow && diff < minDiff)
       {
         best = i;
         minDiff = diff;
