@@ -78,6 +78,8 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
     if (str != null)
     {
       var msg = str;
+      // Kept before InstantiateDanmu turns emote codes into sprite tags.
+      var speakTxt = msg.txt;
       // Statistics count every message, including those filtered out below.
       DanMuStatistics.Instance.UpdateStatistics(msg.uid, msg.level);
       // Dropped if any filter rejects it, unless the user sent it themselves.
@@ -105,7 +107,7 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
         if (MSC.Instance != null && MSC.Instance.SpeechSynthesizer_Ready &&
           MSC.Instance.SpeakingState == MSC_SpeakState.Stoped)
         {
-          MSC.Instance.Speaking(msg.txt);
+          MSC.Instance.Speaking(speakTxt);
         }
       }
 
@@ -181,7 +183,7 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
   {
     {//弹幕表情
       var replacedTxt = dyEmotReplaceRegex.Replace(chatMsg.txt, dyEmotReplayPtn);
-      // Rewrites the message itself, so the read-aloud text already holds the sprite tags.
+      // Rewrites the message itself; Update keeps the text to read aloud beforehand.
       chatMsg.txt = replacedTxt;
     }
 
