@@ -189,6 +189,8 @@ public class DanMuStatistics : MonoBehaviour
     {
         danmuTotalCount = 0;
         danmuTotalLevel = 0;
+        userIDs.Clear();
+        levelStatistics = new StatisticsWorker();
     }
 
 
