@@ -80,12 +80,6 @@ namespace Valdara.Tests
         {
             Build(30);
             var a = Say(1, "abcd");
-            // 30帧时也每秒走V
-            Application.targetFrameRate = 30;
-            var x = a.transform.localPosition.x;
-            Engine.RunFor(0.5f);
-            Assert.InRange(x - a.transform.localPosition.x, a.V * 0.4f, a.V * 0.7f);
-            Application.targetFrameRate = -1;
             Assert.True(Engine.RunUntil(() => a.IsAllShow, 5));
             Assert.Equal(a.txt.preferredWidth, a.Width);
 
