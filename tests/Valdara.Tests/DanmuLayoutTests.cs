@@ -76,17 +76,20 @@ namespace Valdara.Tests
         }
 
         [Fact]
-        public void ShownLineTakesOnlyASlowerComment()
+        public void ShownLineTakesOnlyACommentThatCannotCatchUp()
         {
             Build(30);
             var a = Say(1, "abcd");
-            for (int i = 0; i < 500 && !a.IsAllShow; i++) Engine.Frame();
-            Assert.True(a.IsAllShow);
+            Assert.True(Engine.RunUntil(() => a.IsAllShow, 5));
+            Assert.Equal(a.txt.preferredWidth, a.Width);
 
             Assert.True(Say(2, "abcdefghij").IsHide);
             var slower = Say(3, "ab");
             Assert.False(slower.IsHide);
             Assert.Equal(a.transform.localPosition.y, slower.transform.localPosition.y);
+            // 一样快的追不上
+            Assert.True(Engine.RunUntil(() => slower.IsAllShow, 5));
+            Assert.False(Say(4, "cd").IsHide);
         }
     }
 }
