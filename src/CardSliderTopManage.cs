@@ -52,7 +52,7 @@ public class CardSliderTopManage : MonoBehaviour,IPointerDownHandler,IPointerUpH
 
     /// <summary>
     /// A drag counts as a flip once the top card has moved 20 units vertically; dragging up pulls
-    /// from Down, dragging down pulls from Up.
+    /// from Down, dragging down pulls from Up. A flip ends the drag, so one press flips one card.
     /// </summary>
     void trySliding()
     {
@@ -71,7 +71,7 @@ public class CardSliderTopManage : MonoBehaviour,IPointerDownHandler,IPointerUpH
                 ok = CardSliderManage.Instance.SlideDown();
             }
             if (ok)
-                return;
+                down = false;
         }
 
     }

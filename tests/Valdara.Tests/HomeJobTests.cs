@@ -268,7 +268,7 @@ namespace Valdara.Tests
 
             var top = s.Top.GetChild(0);
             var next = s.Up.GetChild(1);
-            Engine.Drag(s.Top.gameObject, 0, -300);
+            Engine.Drag(s.Top.gameObject, 0, -300, 40);
             Assert.Same(top, s.Down.GetChild(0));
             Assert.Same(next, s.Top.GetChild(0));
             Assert.True(s.SlideUp());
