@@ -36,7 +36,8 @@ public class CardSliderManage : MonoBehaviour
     }
     /// <summary>
     /// When a stack is already showing, the new provider is wired up only after Clear's animation
-    /// ends, so its cards never land among the ones being destroyed.
+    /// ends, so its cards never land among the ones being destroyed. A category chosen during that
+    /// animation takes its place, and the waiting provider is never wired.
     /// </summary>
     void ChangeDataProvider(CardSliderDataProvider newProvider)
     {
@@ -48,8 +49,11 @@ public class CardSliderManage : MonoBehaviour
         }
         if (!firstItem)
         {
+            provider = newProvider;
             Clear(() =>
             {
+                if (provider != newProvider)
+                    return;
                 newProvider.OnNewDataCome.AddListener(AddItem);
                 provider = newProvider;
                 provider.StartWork();

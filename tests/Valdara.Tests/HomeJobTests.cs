@@ -278,6 +278,12 @@ namespace Valdara.Tests
             Engine.Click(Go("/Canvas/CardSlider/Categorys/Tab[1]"));
             Assert.True(Engine.RunUntil(() => Stack() == "|320x180|255x400,320x180"));
             Assert.True(top == null && next == null);
+
+            // 清除动画期间再换分类:只有后一个接上
+            Engine.Click(Go("/Canvas/CardSlider/Categorys/Tab[0]"));
+            Engine.Click(Go("/Canvas/CardSlider/Categorys/Tab[1]"));
+            Engine.RunFor(1);
+            Assert.Equal("|320x180|255x400,320x180", Stack());
         }
 
         [Fact]
