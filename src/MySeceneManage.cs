@@ -7,8 +7,8 @@ public class MySeceneManage : MonoBehaviour
 {
     public string CurrentSeceneName;
     /// <summary>
-    /// Static, so one entry per scene name lives across scene loads; a later copy for a name
-    /// already present destroys itself before subscribing.
+    /// Static, so one entry per scene name lives across scene loads while its manager does; a later
+    /// copy for a name already present destroys itself before subscribing.
     /// </summary>
     static Dictionary<string, MySeceneManage> dict = new Dictionary<string, MySeceneManage>();
 
@@ -24,6 +24,18 @@ public class MySeceneManage : MonoBehaviour
         SceneManager.sceneLoaded += SceneManager_sceneLoaded;
 
         dict.Add(CurrentSeceneName, this);
+    }
+
+    /// <summary>
+    /// A manager unloaded with its scene gives up its entry and handlers, so the copy in that scene's
+    /// next load takes its place.
+    /// </summary>
+    void OnDestroy()
+    {
+        SceneManager.activeSceneChanged -= SceneManager_activeSceneChanged;
+        SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
+        if (dict.ContainsKey(CurrentSeceneName) && dict[CurrentSeceneName] == this)
+            dict.Remove(CurrentSeceneName);
     }
 
 

@@ -339,6 +339,7 @@ namespace Valdara.Tests
             Engine.Frame();
             Assert.Same(bar, Go("/StatusBar"));
             Assert.Null(Go("/StatusBar[1]"));
+            Assert.NotNull(Go("/SceneManage"));
         }
 
         [Fact]
