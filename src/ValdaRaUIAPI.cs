@@ -61,8 +61,8 @@ public class ValdaRaUIAPI
     /// </summary>
     public void DownHtml(MonoBehaviour runner,string url,IEnumerator htmlProcess)
     {
-        // The downloaded text is discarded and the coroutine starts from the continuation thread,
-        // not the Unity main thread.
-        this.DownHtml(url).ContinueWith(t=> runner.StartCoroutine(htmlProcess));
+        // The downloaded text is discarded; the continuation queues the coroutine's start on the
+        // Unity main thread.
+        this.DownHtml(url).ContinueWith(t=> UnityThread.executeInUpdate(() => runner.StartCoroutine(htmlProcess)));
     }
 }

@@ -376,10 +376,12 @@ namespace Valdara.Tests
             Assert.Equal("射击", ((int?)null).ToRoomKey("射击"));
             Assert.Equal("", ((int?)null).ToRoomKey(null));
 
-            bool ran = false;
-            IEnumerator Mark() { ran = true; yield break; }
+            Thread ranOn = null;
+            IEnumerator Mark() { ranOn = Thread.CurrentThread; yield break; }
+            new GameObject("UnityThread").AddComponent<UnityThread>();
             new ValdaRaUIAPI().DownHtml(new GameObject("Runner").AddComponent<CameraManage>(), "https://www.valdara.com/2001", Mark());
-            Assert.True(SpinWait.SpinUntil(() => ran, 10000));
+            Assert.True(Engine.RunUntil(() => ranOn != null));
+            Assert.Same(Thread.CurrentThread, ranOn);
         }
 
         [Fact]
