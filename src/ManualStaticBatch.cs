@@ -35,7 +35,10 @@ public class ManualStaticBatch : MonoBehaviour
             // GetComponentsInChildren searches self too.
             CombineInstance[] combine = new CombineInstance[meshFilters.Length];
             for (int i = 0; i < meshFilters.Length; i++)
+            {
                 combine[i].mesh = meshFilters[i].sharedMesh;
+                combine[i].transform = meshFilters[i].transform.localToWorldMatrix;
+            }
             Mesh mesh = new Mesh();
             mesh.CombineMeshes(combine);
             // Throws if this object has no MeshFilter of its own.

@@ -152,6 +152,8 @@ namespace UnityEngine
             get { return parentT == null ? localPosition : parentT.position + localPosition; }
             set { localPosition = parentT == null ? value : value - parentT.position; }
         }
+        /// <summary>Moves by the world position only, as position has no rotation or scale here.</summary>
+        public Matrix4x4 localToWorldMatrix { get { var p = position; return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1, m03 = p.x, m13 = p.y, m23 = p.z }; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public void SetParent(Transform p) { SetParent(p, true); }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's value types and math helpers (Vector2, Vector3, Color, Rect,
-// Mathf, Random). Only what the scripts call.
+// Stand-in for the Unity engine's value types and math helpers (Vector2, Vector3, Matrix4x4, Color,
+// Rect, Mathf, Random). Only what the scripts call.
 using System;
 
 namespace UnityEngine
@@ -31,6 +31,12 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
+    }
+
+    /// <summary>Only its fields; Transform.localToWorldMatrix fills them.</summary>
+    public struct Matrix4x4
+    {
+        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
     }
 
     public struct Color

@@ -219,13 +219,13 @@ namespace UnityEngine
         public Material(Material source) { name = source == null ? "" : source.name; }
     }
 
-    /// <summary>Records the meshes it is asked to combine.</summary>
+    /// <summary>Records what it is asked to combine.</summary>
     public class Mesh : Object
     {
-        public Mesh[] combined = new Mesh[0];
-        public void CombineMeshes(CombineInstance[] combine) { combined = combine.Select(c => c.mesh).ToArray(); }
+        public CombineInstance[] combined = new CombineInstance[0];
+        public void CombineMeshes(CombineInstance[] combine) { combined = combine; }
     }
-    public struct CombineInstance { public Mesh mesh; }
+    public struct CombineInstance { public Mesh mesh; public Matrix4x4 transform; }
     public class MeshFilter : Component { public Mesh sharedMesh; }
     /// <summary>Records the roots it is asked to batch.</summary>
     public static class StaticBatchingUtility

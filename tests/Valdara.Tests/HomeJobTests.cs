@@ -396,7 +396,9 @@ namespace Valdara.Tests
             Assert.Equal(new[] { batch }, StaticBatchingUtility.Combined);
 
             Engine.Key(KeyCode.K);
-            Assert.Equal(4, batch.GetComponent<MeshFilter>().sharedMesh.combined.Length);
+            var combined = batch.GetComponent<MeshFilter>().sharedMesh.combined;
+            Assert.Equal(4, combined.Length);
+            Assert.All(combined, c => Assert.Equal(1, c.transform.m33));
             Assert.True(Engine.RunUntil(() => s.Top.childCount + s.Up.childCount == 0, 2));
         }
     }
