@@ -191,6 +191,8 @@ namespace Valdara.Tests
             Assert.True(Engine.RunUntil(() => grid.childCount == 1));
             Assert.Equal("90 主播乙 第二个房间", Card(grid.GetChild(0)));
             Assert.Equal("全部 Normal,单排 Underline", Items("/Canvas/Rooms/Tags"));
+            Engine.Click(Go("/Canvas/Rooms/Tags/CategoryItem(Clone)"));
+            Assert.True(Engine.RunUntil(() => grid.childCount == 3 && Card(grid.GetChild(1)) == "90 主播乙 第二个房间"));
 
             var loader = grid.GetComponent<WebPageLoader>();
             loader.StartCoroutine(loader.LoadCategoryRoomsAndTags("https://www.valdara.com/directory/game/yz"));
