@@ -68,7 +68,7 @@ public class SmartTextureCombine : MonoBehaviour
         // input order, so rectes[i] matches images[i].
         Texture2D result = new Texture2D(2, 2);
         var rectes = result.PackTextures(ts.ToArray(), 0);
-        var mat = new Material(BatchMaterial);
+        var mat = BatchMaterial != null ? new Material(BatchMaterial) : null;
 
         for (int i = 0; i < images.Count; i++)
         {
