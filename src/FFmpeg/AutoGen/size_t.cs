@@ -1,10 +1,10 @@
 namespace FFmpeg.AutoGen
 {
     /// <summary>
-    /// Wraps one uint, so it is 32 bits wide on every platform.
+    /// Wraps one UIntPtr, so it is as wide as a pointer, as the native size_t is.
     /// </summary>
     public struct size_t
     {
-        public uint value;
+        public System.UIntPtr value;
     }
 }
