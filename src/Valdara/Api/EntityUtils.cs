@@ -32,9 +32,9 @@ namespace Valdara.Api
             var webClient = new WebClient();
             var str = webClient.DownloadString(url);
             // The body is mapped as an envelope holding an error code and a data field, never as a
-            // bare list.
-            var data = FromJson<Entity<IEnumerable<T>>>(str);
-            return data;
+            // bare list. JsonUtility fills an array but no interface, so data is read as T[].
+            var data = FromJson<Entity<T[]>>(str);
+            return new Entity<IEnumerable<T>> { error = data.error, data = data.data };
         }
 
 
