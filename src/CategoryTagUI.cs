@@ -44,6 +44,7 @@ public class CategoryTagUI : MonoBehaviour
             }
                 
         }
+        uriq.Dispose();
     }
 
     public void Initial(string name,string url)

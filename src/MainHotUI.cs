@@ -95,6 +95,7 @@ public class MainHotUI : IReloadable
                 room.InitialImage(true);
             }
         }
+        req.Dispose();
     }
 
     /// <summary>

@@ -142,6 +142,7 @@ public class MainYanZhiUI : IReloadable
                 catch (Exception e)
                 {
                     print(e.ToString());
+                    req.Dispose();
                     // Leaving inside the using block still disposes outBuffer.
                     yield break;
                 }
@@ -180,6 +181,7 @@ public class MainYanZhiUI : IReloadable
 
 
         }
+        req.Dispose();
     }
 
     public override void Reload()

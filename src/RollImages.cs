@@ -99,6 +99,7 @@ public class RollImages : IReloadable
             }
 
         }
+        req.Dispose();
     }
 
     /// <summary>

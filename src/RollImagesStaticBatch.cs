@@ -62,6 +62,7 @@ public class RollImagesStaticBatch : IReloadable
             }
 
         }
+        req.Dispose();
     }
 
     public override void Reload()

@@ -136,6 +136,7 @@ public class WebPageLoader : MonoBehaviour
             yield return new WaitForEndOfFrame();
             UperAllLoaded.Invoke();
         }
+        req.Dispose();
     }
 
 
@@ -177,6 +178,7 @@ public class WebPageLoader : MonoBehaviour
             yield return new WaitForEndOfFrame();
             UperAllLoaded.Invoke();
         }
+        req.Dispose();
     }
 
     /// <summary>
@@ -251,6 +253,7 @@ public class WebPageLoader : MonoBehaviour
             yield return new WaitForEndOfFrame();
             UperAllLoaded.Invoke();
         }
+        req.Dispose();
     }
 
     /// <summary>

@@ -181,6 +181,7 @@ namespace UnityEngine.Networking
             });
             return op;
         }
+        public void Dispose() { request.Dispose(); }
     }
 }
 

@@ -29,8 +29,9 @@ namespace Valdara.Api
         /// </summary>
         public static IEntity<IEnumerable<T>> ToEntityListAsync<T>(this string url) where T : class
         {
-            var webClient = new WebClient();
-            var str = webClient.DownloadString(url);
+            string str;
+            using (var webClient = new WebClient())
+                str = webClient.DownloadString(url);
             // The body is mapped as an envelope holding an error code and a data field, never as a
             // bare list. JsonUtility fills an array but no interface, so data is read as T[].
             var data = FromJson<Entity<T[]>>(str);
@@ -43,8 +44,9 @@ namespace Valdara.Api
         /// </summary>
         public static IEntity<T> ToEntityAsync<T>(this string url) where T : class
         {
-            var webClient = new WebClient();
-            var str = webClient.DownloadString(url);
+            string str;
+            using (var webClient = new WebClient())
+                str = webClient.DownloadString(url);
             var data = FromJson<Entity<T>>(str);
             return data;
         }
