@@ -72,7 +72,8 @@ public class RollImage : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
     public void OnPointerUp(PointerEventData eventData)
     {
         if (InTweening) return;
-        if (Input.touchCount > 1) return;
+        // A release during a drag always ends it, even with another touch still on the screen.
+        if (Input.touchCount > 1 && !down) return;
 
         down = false;
 
