@@ -191,6 +191,8 @@ namespace Valdara.Tests
             Assert.True(Engine.RunUntil(() => grid.childCount == 1));
             Assert.Equal("90 主播乙 第二个房间", Card(grid.GetChild(0)));
             Assert.Equal("全部 Normal,单排 Underline", Items("/Canvas/Rooms/Tags"));
+            Engine.Click(Go("/Canvas/Rooms/Tags/CategoryItem(Clone)"));
+            Assert.True(Engine.RunUntil(() => grid.childCount == 3 && Card(grid.GetChild(1)) == "90 主播乙 第二个房间"));
 
             var loader = grid.GetComponent<WebPageLoader>();
             loader.StartCoroutine(loader.LoadCategoryRoomsAndTags("https://www.valdara.com/directory/game/yz"));
@@ -268,7 +270,7 @@ namespace Valdara.Tests
 
             var top = s.Top.GetChild(0);
             var next = s.Up.GetChild(1);
-            Engine.Drag(s.Top.gameObject, 0, -300);
+            Engine.Drag(s.Top.gameObject, 0, -300, 40);
             Assert.Same(top, s.Down.GetChild(0));
             Assert.Same(next, s.Top.GetChild(0));
             Assert.True(s.SlideUp());
@@ -278,6 +280,12 @@ namespace Valdara.Tests
             Engine.Click(Go("/Canvas/CardSlider/Categorys/Tab[1]"));
             Assert.True(Engine.RunUntil(() => Stack() == "|320x180|255x400,320x180"));
             Assert.True(top == null && next == null);
+
+            // 清除动画期间再换分类:只有后一个接上
+            Engine.Click(Go("/Canvas/CardSlider/Categorys/Tab[0]"));
+            Engine.Click(Go("/Canvas/CardSlider/Categorys/Tab[1]"));
+            Engine.RunFor(1);
+            Assert.Equal("|320x180|255x400,320x180", Stack());
         }
 
         [Fact]
@@ -333,6 +341,7 @@ namespace Valdara.Tests
             Engine.Frame();
             Assert.Same(bar, Go("/StatusBar"));
             Assert.Null(Go("/StatusBar[1]"));
+            Assert.NotNull(Go("/SceneManage"));
         }
 
         [Fact]
@@ -369,10 +378,12 @@ namespace Valdara.Tests
             Assert.Equal("射击", ((int?)null).ToRoomKey("射击"));
             Assert.Equal("", ((int?)null).ToRoomKey(null));
 
-            bool ran = false;
-            IEnumerator Mark() { ran = true; yield break; }
+            Thread ranOn = null;
+            IEnumerator Mark() { ranOn = Thread.CurrentThread; yield break; }
+            new GameObject("UnityThread").AddComponent<UnityThread>();
             new ValdaRaUIAPI().DownHtml(new GameObject("Runner").AddComponent<CameraManage>(), "https://www.valdara.com/2001", Mark());
-            Assert.True(SpinWait.SpinUntil(() => ran, 10000));
+            Assert.True(Engine.RunUntil(() => ranOn != null));
+            Assert.Same(Thread.CurrentThread, ranOn);
         }
 
         [Fact]
@@ -387,7 +398,9 @@ namespace Valdara.Tests
             Assert.Equal(new[] { batch }, StaticBatchingUtility.Combined);
 
             Engine.Key(KeyCode.K);
-            Assert.Equal(4, batch.GetComponent<MeshFilter>().sharedMesh.combined.Length);
+            var combined = batch.GetComponent<MeshFilter>().sharedMesh.combined;
+            Assert.Equal(4, combined.Length);
+            Assert.All(combined, c => Assert.Equal(1, c.transform.m33));
             Assert.True(Engine.RunUntil(() => s.Top.childCount + s.Up.childCount == 0, 2));
         }
     }
