@@ -2,7 +2,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public class CategoryItemUI : MonoBehaviour, IPointerClickHandler, IEventSystemHandler
+public class CategoryItemUI : MonoBehaviour, IPointerClickHandler
 {
 	public void Initial(string name, string url)
 	{

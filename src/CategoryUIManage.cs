@@ -25,7 +25,7 @@ public class CategoryUIManage : MonoBehaviour
 
 	public GameObject CategoryItemPrefab;
 
-	private CancellationToken ct = default(CancellationToken);
+	private CancellationToken ct;
 
 	private CancellationTokenSource cts;
 }

@@ -15,44 +15,43 @@ public class HistoryLookCategoryUI : MonoBehaviour
 		IEnumerable<HistoryCategory> historyCategorys = ValdaraDanmuDB.Instance.ds.GetHistoryCategorys();
 		// Only the first stored category is underlined and loaded at start; the rest are added
 		// plain.
-		bool b = true;
+		bool isFirst = true;
 		foreach (HistoryCategory historyCategory in historyCategorys)
 		{
-			CategoryItemUI categoryItemUI = this.addCategory(historyCategory.Name, historyCategory.Url, b);
-			if (b)
+			CategoryItemUI categoryItemUI = this.addCategory(historyCategory.Name, historyCategory.Url, isFirst);
+			if (isFirst)
 			{
 				this.ClickCategory(categoryItemUI);
 			}
-			b = false;
+			isFirst = false;
 		}
 	}
 
 	private CategoryItemUI addCategory(string name, string url, bool setFontStyle = true)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.CategoryUIPrefab);
-		gameObject.transform.SetParent(base.transform, false);
-		CategoryItemUI component = gameObject.GetComponent<CategoryItemUI>();
-		component.Initial(name, url);
+		GameObject obj = UnityEngine.Object.Instantiate<GameObject>(this.CategoryUIPrefab);
+		obj.transform.SetParent(base.transform, false);
+		CategoryItemUI item = obj.GetComponent<CategoryItemUI>();
+		item.Initial(name, url);
 		if (setFontStyle)
 		{
-			this.SetClickFontStyle(component);
+			this.SetClickFontStyle(item);
 		}
-		return component;
+		return item;
 	}
 
 	public void AddCategory(string name, string url, bool setFontStyle = true)
 	{
 		// A false result means the category already exists, so the existing row is underlined and
 		// moved up instead of adding a second row.
-		bool flag = ValdaraDanmuDB.Instance.ds.HistoryCategoryAddOrUpdate(new HistoryCategory
+		bool added = ValdaraDanmuDB.Instance.ds.HistoryCategoryAddOrUpdate(new HistoryCategory
 		{
 			Name = name,
 			Url = url
 		});
-		if (!flag)
+		if (!added)
 		{
-			Transform transform = this.SetClickFontStyle(name);
-			transform.transform.SetAsFirstSibling();
+			this.SetClickFontStyle(name).SetAsFirstSibling();
 		}
 		else
 		{
@@ -73,12 +72,11 @@ public class HistoryLookCategoryUI : MonoBehaviour
 	public void SetClickFontStyle(CategoryItemUI item)
 	{
 		// Every child must carry a CategoryItemUI; only the clicked one is underlined.
-		foreach (object obj in base.transform)
+		foreach (Transform child in base.transform)
 		{
-			Transform transform = (Transform)obj;
-			if (transform != item.transform)
+			if (child != item.transform)
 			{
-				transform.GetComponent<CategoryItemUI>().Name.fontStyle = FontStyles.Normal;
+				child.GetComponent<CategoryItemUI>().Name.fontStyle = FontStyles.Normal;
 			}
 			else
 			{
@@ -92,22 +90,21 @@ public class HistoryLookCategoryUI : MonoBehaviour
 	/// </summary>
 	public Transform SetClickFontStyle(string name)
 	{
-		Transform transform = null;
-		foreach (object obj in base.transform)
+		Transform found = null;
+		foreach (Transform child in base.transform)
 		{
-			Transform transform2 = (Transform)obj;
-			TextMeshProUGUI name2 = transform2.GetComponent<CategoryItemUI>().Name;
-			if (name2.text == name)
+			TextMeshProUGUI label = child.GetComponent<CategoryItemUI>().Name;
+			if (label.text == name)
 			{
-				name2.fontStyle = FontStyles.Underline;
-				transform = transform2;
+				label.fontStyle = FontStyles.Underline;
+				found = child;
 			}
 			else
 			{
-				name2.fontStyle = FontStyles.Normal;
+				label.fontStyle = FontStyles.Normal;
 			}
 		}
-		return transform;
+		return found;
 	}
 
 	public WebPageLoader Loader;

@@ -7,13 +7,13 @@ public class ImageItemManage : MonoBehaviour
 	{
 		// Height/width ratio. For example, a 200x100 texture gives 0.5, and in a 300x300 cell
 		// anchorMin.y = 1 - 150/300 = 0.5.
-		float num = (float)Texture.height * 1f / (float)Texture.width;
+		float ratio = (float)Texture.height / Texture.width;
 		this.parentGrid = base.GetComponentInParent<GridLayoutGroup>();
 		Vector2 cellSize = this.parentGrid.cellSize;
-		float num2 = cellSize.x * num;
+		float height = cellSize.x * ratio;
 		this.Img.texture = Texture;
 		this.Img.uvRect = new Rect(0f, 0f, 1f, 1f);
-		(base.transform as RectTransform).anchorMin = new Vector2(0f, 1f - num2 / cellSize.y);
+		(base.transform as RectTransform).anchorMin = new Vector2(0f, 1f - height / cellSize.y);
 		// The tag must exist in the project's tag list.
 		base.gameObject.tag = "batchImgReady";
 	}

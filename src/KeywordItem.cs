@@ -11,7 +11,7 @@ public class KeywordItem : MonoBehaviour
 		this.filter = filter;
 		base.GetComponentInChildren<TextMeshProUGUI>().text = filter.Keyword;
 		// Each call adds another listener, so Initial runs once per item.
-		base.GetComponentInChildren<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.del));
+		base.GetComponentInChildren<Button>().onClick.AddListener(this.del);
 	}
 
 	private void del()

@@ -13,12 +13,12 @@ public class LoadingUIManage : MonoBehaviour
 		}
 		// Pull depth relative to 15% of screen height. For example, a 300px drag on a 1000px
 		// screen gives -0.3/0.15 = -2.
-		float num = this.Ctn.anchoredPosition.y / (float)Screen.height;
-		num /= 0.15f;
-		if (num < 0f)
+		float pull = this.Ctn.anchoredPosition.y / Screen.height;
+		pull /= 0.15f;
+		if (pull < 0f)
 		{
-			this.Img.color = new Color(1f, 0f, 0f, -num);
-			if (num < -1f)
+			this.Img.color = new Color(1f, 0f, 0f, -pull);
+			if (pull < -1f)
 			{
 				// Past -1 the spinner latches into loading and ignores scrolling until Reset.
 				this.Loading = true;
@@ -31,7 +31,7 @@ public class LoadingUIManage : MonoBehaviour
 		if (this.Loading && !this.startRotate)
 		{
 			this.startRotate = true;
-			this.anim = ShortcutExtensions.DORotate(base.transform, new Vector3(0f, 0f, 90f), 0.5f, RotateMode.Fast).SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
+			this.anim = base.transform.DORotate(new Vector3(0f, 0f, 90f), 0.5f, RotateMode.Fast).SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
 		}
 		// The reload fires only after the content springs back to rest, and once per Reset.
 		if (this.startRotate && !this.triggerLoading && Mathf.Abs(this.Ctn.anchoredPosition.y) < 0.1)

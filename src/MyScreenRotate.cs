@@ -10,7 +10,7 @@ public class MyScreenRotate : MonoBehaviour
 		MyScreenRotate.Instances.Add(this);
 		if (this.NeedCaculateSize)
 		{
-			(base.transform as RectTransform).sizeDelta = new Vector2((float)Screen.width, (float)Screen.height);
+			(base.transform as RectTransform).sizeDelta = new Vector2(Screen.width, Screen.height);
 		}
 	}
 

@@ -10,10 +10,10 @@ public class ObjectsPool : MonoBehaviour
 		ObjectsPool.Instance[this.PoolContentType] = this;
 		for (int i = 0; i < this.InitialCount; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.Prefab);
-			gameObject.transform.SetParent(base.transform);
-			gameObject.SetActive(false);
-			this.Pool.Enqueue(gameObject);
+			GameObject obj = UnityEngine.Object.Instantiate<GameObject>(this.Prefab);
+			obj.transform.SetParent(base.transform);
+			obj.SetActive(false);
+			this.Pool.Enqueue(obj);
 		}
 	}
 
@@ -24,8 +24,7 @@ public class ObjectsPool : MonoBehaviour
 		{
 			return this.Pool.Dequeue();
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.Prefab);
-		return gameObject;
+		return UnityEngine.Object.Instantiate<GameObject>(this.Prefab);
 	}
 
 	/// <summary>
