@@ -34,8 +34,8 @@ public class DanmuPaiBan : MonoBehaviour
   void Start()
   {
     Instance = this;
-    float t_height = DanmuRoot.rect.size.y / 2;
-    danmuStartPosiYRange = new Vector2(-1 * t_height, t_height);
+    float halfHeight = DanmuRoot.rect.size.y / 2;
+    danmuStartPosiYRange = new Vector2(-1 * halfHeight, halfHeight);
     danmuStartPosiX = DanmuRoot.rect.size.x / 2;
     danmuFinalPosiX = (DanmuRoot.rect.size.x / 2) * -1;
     danmuObjectHeight = LayoutUtility.GetPreferredHeight(DanmuInfomationObject);
@@ -68,10 +68,10 @@ public class DanmuPaiBan : MonoBehaviour
     {
       return;
     }
-    var str = DanmuCanvasManage.Instance.concurrentQueue.Dequeue();
-    if (str != null)
+    var msg = DanmuCanvasManage.Instance.concurrentQueue.Dequeue();
+    if (msg != null)
     {
-      InstantiateDanmu(str, DanmuPaiBanMode.DownToUp);
+      InstantiateDanmu(msg, DanmuPaiBanMode.DownToUp);
     }
   }
   /// <summary>
@@ -109,15 +109,15 @@ public class DanmuPaiBan : MonoBehaviour
         return false;
       }
       //旧弹幕最低命（行）
-      var oldDM_makeSecondToThrid = (oldDanmu.X + oldDanmu.Width - danmuFinalPosiX) / oldDanmu.V;
+      var oldDanmuLeftTime = (oldDanmu.X + oldDanmu.Width - danmuFinalPosiX) / oldDanmu.V;
       //每一帧新弹幕超过旧弹幕的距离
-      var addXILB = danmu.V - oldDanmu.V;
+      var catchUpSpeed = danmu.V - oldDanmu.V;
       // Gap between the start edge and the old comment's tail.
-      var oldDM_Lenth = danmuStartPosiX - (oldDanmu.X + oldDanmu.Width);
-      var val = addXILB * oldDM_makeSecondToThrid;
+      var oldDanmuGap = danmuStartPosiX - (oldDanmu.X + oldDanmu.Width);
+      var catchUpLength = catchUpSpeed * oldDanmuLeftTime;
       // Collision if the closing distance beats the gap: 100 px/s closing over 4 s is 400 px
       // against a 300 px gap.
-      return val > oldDM_Lenth;//看起来是最舒服的，有风险的（超时）
+      return catchUpLength > oldDanmuGap;//看起来是最舒服的，有风险的（超时）
 
     }
     else  //新弹幕没人追赶
@@ -189,8 +189,8 @@ public class DanmuPaiBan : MonoBehaviour
 
   private void OnRectTransformDimensionsChange()
   {
-    float t_height = DanmuRoot.rect.size.y / 2;
-    danmuStartPosiYRange = new Vector2(-1 * t_height, t_height);
+    float halfHeight = DanmuRoot.rect.size.y / 2;
+    danmuStartPosiYRange = new Vector2(-1 * halfHeight, halfHeight);
     danmuStartPosiX = DanmuRoot.rect.size.x / 2;
     danmuFinalPosiX = (DanmuRoot.rect.size.x / 2) * -1;
     // Uses the rect height here, while Start uses the preferred height, so the line count can

@@ -43,7 +43,7 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
   /// Turns [emot:name] into a TextMeshPro sprite tag that uses the same name.
   /// </summary>
   private const string dyEmotSearchPtn = @"\[emot:([^\]]+)\]";
-  private const string dyEmotReplayPtn = @"<sprite name=$1>";
+  private const string dyEmotReplacePtn = @"<sprite name=$1>";
   Regex dyEmotReplaceRegex = new Regex(dyEmotSearchPtn);
 
   void Awake()
@@ -54,8 +54,8 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
   // Use this for initialization
   void Start()
   {
-    float t_height = DanmuRoot.rect.size.y / 2;
-    danmuStartPosiYRange = new Vector2(-1 * t_height, t_height);
+    float halfHeight = DanmuRoot.rect.size.y / 2;
+    danmuStartPosiYRange = new Vector2(-1 * halfHeight, halfHeight);
     danmuStartPosiX = DanmuRoot.rect.size.x / 2;
     danmuFinalPosiX = (DanmuRoot.rect.size.x / 2) * -1;
     // Defaults to 1/30 of the screen height; line height is 1.2 times the font size.
@@ -73,11 +73,10 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
     {
       return;
     }
-    var str = DanmuCanvasManage.Instance.concurrentQueue.Dequeue();
+    var msg = DanmuCanvasManage.Instance.concurrentQueue.Dequeue();
     
-    if (str != null)
+    if (msg != null)
     {
-      var msg = str;
       // Kept before InstantiateDanmu turns emote codes into sprite tags.
       var speakTxt = msg.txt;
       // Statistics count every message, including those filtered out below.
@@ -161,17 +160,17 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
       }
 
       //旧弹幕最低命（行）  距离除以速度 越接近则杀伤力越大
-      var oldDM_makeSecondToThrid = (oldDanmu.X + oldDanmu.Width - danmuFinalPosiX) / oldDanmu.V;
+      var oldDanmuLeftTime = (oldDanmu.X + oldDanmu.Width - danmuFinalPosiX) / oldDanmu.V;
 
       //每一帧新弹幕超过旧弹幕的距离
-      var addXILB = newDanmu.V - oldDanmu.V;
-      var oldDM_Lenth = danmuStartPosiX - (oldDanmu.X + oldDanmu.Width);
+      var catchUpSpeed = newDanmu.V - oldDanmu.V;
+      var oldDanmuGap = danmuStartPosiX - (oldDanmu.X + oldDanmu.Width);
 
-      var val = addXILB * oldDM_makeSecondToThrid;
+      var catchUpLength = catchUpSpeed * oldDanmuLeftTime;
       // Overlap as a share of the run width; negative means a gap is left. Only the lowest value
       // is used when picking the fallback line.
-      diffLengthDivideWidth = (val - oldDM_Lenth) / (danmuStartPosiX - danmuFinalPosiX);
-      return val > oldDM_Lenth;
+      diffLengthDivideWidth = (catchUpLength - oldDanmuGap) / (danmuStartPosiX - danmuFinalPosiX);
+      return catchUpLength > oldDanmuGap;
 
     }
     else  //新弹幕没人追赶
@@ -182,7 +181,7 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
   private void InstantiateDanmu(ChatMessage chatMsg, DanmuPaiBanMode mode)
   {
     {//弹幕表情
-      var replacedTxt = dyEmotReplaceRegex.Replace(chatMsg.txt, dyEmotReplayPtn);
+      var replacedTxt = dyEmotReplaceRegex.Replace(chatMsg.txt, dyEmotReplacePtn);
       // Rewrites the message itself; Update keeps the text to read aloud beforehand.
       chatMsg.txt = replacedTxt;
     }
@@ -329,8 +328,8 @@ public class DanmuPaiBanTextMeshPro : MonoBehaviour
 
   private void OnRectTransformDimensionsChange()
   {
-    float t_height = DanmuRoot.rect.size.y / 2;
-    danmuStartPosiYRange = new Vector2(-1 * t_height, t_height);
+    float halfHeight = DanmuRoot.rect.size.y / 2;
+    danmuStartPosiYRange = new Vector2(-1 * halfHeight, halfHeight);
     danmuStartPosiX = DanmuRoot.rect.size.x / 2;
     danmuFinalPosiX = (DanmuRoot.rect.size.x / 2) * -1;
     // Height is not recomputed, since it comes from the font size.
