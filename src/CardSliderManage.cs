@@ -18,7 +18,7 @@ public class CardSliderManage : MonoBehaviour
     public GameObject CardPrefab;
 
     /// <summary>
-    /// Existing comment: true until the first card of a category arrives; that card goes into Top,
+    /// True until the first card of a category arrives; that card goes into Top,
     /// and later ones go into Up.
     /// </summary>
     bool firstItem = true;//标识下一个要添加的item是否是新的分类的第一个item，置顶播放 要特殊处理
@@ -31,8 +31,7 @@ public class CardSliderManage : MonoBehaviour
     }
     public void ChangeToNewCategory(int i)
     {
-       var temp= factory.GetProvider(i);
-       ChangeDataProvider(temp);
+       ChangeDataProvider(factory.GetProvider(i));
     }
     /// <summary>
     /// When a stack is already showing, the new provider is wired up only after Clear's animation

@@ -452,8 +452,8 @@ public class DanMuSender : MonoBehaviour
             var m = getServerConfigRegex.Match(html);
             if (m.Success)
             {
-                var regSix = WWW.UnEscapeURL(m.Groups[1].Value);
-                var matches = getIpPortRegex.Matches(regSix);
+                var servers = WWW.UnEscapeURL(m.Groups[1].Value);
+                var matches = getIpPortRegex.Matches(servers);
                 // Picks one listed server at random; with no matches no server is found.
                 if (matches.Count > 0)
                 {

@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Random = UnityEngine.Random;
 
 public class DanMuStatistics : MonoBehaviour
 {
@@ -110,7 +109,7 @@ public class DanMuStatistics : MonoBehaviour
                 if (g != null)
                 {
                     // nobr keeps each level and share on one line in TextMeshPro.
-                    stb.Append("<" + "nobr" + ">" + g.AvgData + "级" + g.Percent + "%" + "</" + "nobr" + ">" + " ");
+                    stb.Append("<nobr>" + g.AvgData + "级" + g.Percent + "%</nobr> ");
                 }
                 if (i > 2)
                 {

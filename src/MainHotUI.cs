@@ -47,10 +47,9 @@ public class MainHotUI : IReloadable
                          // least as many children as data entries or GetChild throws.
                          for (int j = 0; j < ret.data.Length; j++)
                          {
-                             int j_safe = j;
                              Data data = ret.data[j];
 
-                             RoomItemUI room = tContent.GetChild(j_safe).GetComponent<RoomItemUI>();
+                             RoomItemUI room = tContent.GetChild(j).GetComponent<RoomItemUI>();
                              room.Initial(data.room_src, data.room_id,new string[] { data.online,data.nickname, data.room_name });
                          }
                      }
@@ -87,10 +86,9 @@ public class MainHotUI : IReloadable
             // in this path.
             for (int j = 0; j < ret.data.Length; j++)
             {
-                int j_safe = j;
                 Data data = ret.data[j];
 
-                RoomItemUI room = tContent.GetChild(j_safe).GetComponent<RoomItemUI>();
+                RoomItemUI room = tContent.GetChild(j).GetComponent<RoomItemUI>();
                 room.Initial(data.room_src, data.room_id,new string[] { data.online, data.nickname, data.room_name });
                 room.InitialImage(true);
             }

@@ -51,7 +51,7 @@ public class SmartScrollRect : MonoBehaviour
                 screenStartRowIndex = (int)((1 - rect.verticalNormalizedPosition) * ctny / celly);
                 screenEndRowIndex = (int)((1 - rect.verticalNormalizedPosition + screenNormalizedy) * ctny / celly);
                 // The integer division runs before CeilToInt: row 20 gives 40 / 28 = 1.
-                crtWindowIndex = Mathf.CeilToInt((float)(screenEndRowIndex* 2 / windowSize));
+                crtWindowIndex = Mathf.CeilToInt(screenEndRowIndex* 2 / windowSize);
               
                 if (initialedWIndow.Contains(crtWindowIndex))
                 {
@@ -146,7 +146,7 @@ public class SmartScrollRect : MonoBehaviour
 
         // Screen height in canvas units when scaling by width. For example, a 720 reference width
         // on a 1080x1920 screen gives 720 / 1080 * 1920 = 1280.
-        float screenHeight = (float)cs.referenceResolution.x / Screen.width * Screen.height;
+        float screenHeight = cs.referenceResolution.x / Screen.width * Screen.height;
 
         this.contentLoaded = true;
         this.ctny = Mathf.Abs(rect.content.sizeDelta.y);
@@ -159,7 +159,7 @@ public class SmartScrollRect : MonoBehaviour
 
         screenStartRowIndex = 0;
         screenEndRowIndex = (int)(screenHeight / celly);
-        crtWindowIndex =Mathf.CeilToInt((float)(screenEndRowIndex*2 / windowSize));
+        crtWindowIndex =Mathf.CeilToInt(screenEndRowIndex*2 / windowSize);
     }
     public void ContentReload()
     {

@@ -54,7 +54,7 @@ public class WebPageLoader : MonoBehaviour
     /// URLs containing the yz path get 255x400 cells and all others 255x255. This is set before
     /// cards are added.
     /// </summary>
-    void hack(string url) {
+    void setCellSize(string url) {
         if (url.Contains("/directory/game/yz"))
         {
             Grid.cellSize = new Vector2(255, 400);
@@ -72,7 +72,7 @@ public class WebPageLoader : MonoBehaviour
     public IEnumerator LoadCategoryRoomsAndTags(string url)
     {
         print("LoadCategoryRoomsAndTags : " + url);
-        hack(url);
+        setCellSize(url);
         Reload.Invoke();
         // Walks from the last child down, so i stays valid if returning a card detaches it. Every
         // child must carry RoomItemUI.
@@ -109,7 +109,7 @@ public class WebPageLoader : MonoBehaviour
 
             string liveList = tagsAndLiveList.Groups[3].Value;
             MatchCollection upers = regexGetUpers.Matches(liveList);
-            int i2=0;
+            int index = 0;
             // Listeners get the card, its index from 0 to count-1, and count.
             int count = upers.Count;
             foreach (Match m in upers)
@@ -128,8 +128,8 @@ public class WebPageLoader : MonoBehaviour
                 var item = go.GetComponent<RoomItemUI>();
                 item.imgManage.Img.gameObject.tag = "batchImg";
                 item.Initial(pic, rid, new string[] { num, uperName, roomName });
-                UperLoaded.Invoke(item, i2, count);
-                i2++;
+                UperLoaded.Invoke(item, index, count);
+                index++;
             }
             // Waiting to the end of frame makes UperAllLoaded fire after the frame that added the
             // cards.
@@ -187,7 +187,7 @@ public class WebPageLoader : MonoBehaviour
     /// <param name="url"></param>
     public void LoadCategoryRoomsAJAX(string url) {
         // Only this entry point resizes the cells. TagClick keeps the current size.
-        hack(url);
+        setCellSize(url);
         StartCoroutine(loadCategoryRoomsAJAX(url));
     }
 
@@ -199,7 +199,7 @@ public class WebPageLoader : MonoBehaviour
 
     public IEnumerator LoadUpersAndTags(string url)
     {
-        hack(url);
+        setCellSize(url);
         Reload.Invoke();
         for (int i = transform.childCount - 1; i >= 0; i--)
         {
@@ -219,9 +219,9 @@ public class WebPageLoader : MonoBehaviour
             for (int i = 0; i < tagNames.Count; i++)
             {
                 var tagName = tagNames[i];
-                var tagUrl = rkValues[i];
+                var rk = rkValues[i];
                 // For example, rk "abc" gives the site path "/gapi/rkc/directory/abc/1".
-                TagUIManage.AddTag(tagName.Value, string.Format("/gapi/rkc/directory/{0}/1",tagUrl.Value));
+                TagUIManage.AddTag(tagName.Value, string.Format("/gapi/rkc/directory/{0}/1",rk.Value));
                 if (i == 0)
                 {
                     TagUIManage.SetClickStyle(TagUIManage.transform.GetChild(0));
@@ -230,7 +230,7 @@ public class WebPageLoader : MonoBehaviour
 
             string liveList = tagsAndLiveList.Groups[3].Value;
             MatchCollection upers = regexGetUpers.Matches(liveList);
-            int i2 = 0;
+            int index = 0;
             int count = upers.Count;
             foreach (Match m in upers)
             {
@@ -247,8 +247,8 @@ public class WebPageLoader : MonoBehaviour
                 var item = go.GetComponent<RoomItemUI>();
                 item.imgManage.Img.gameObject.tag = "batchImg";
                 item.Initial(pic, rid, new string[] { num, uperName, roomName });
-                UperLoaded.Invoke(item, i2, count);
-                i2++;
+                UperLoaded.Invoke(item, index, count);
+                index++;
             }
             yield return new WaitForEndOfFrame();
             UperAllLoaded.Invoke();
