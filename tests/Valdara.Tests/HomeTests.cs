@@ -14,9 +14,9 @@ using Xunit;
 namespace Valdara.Tests
 {
     /// <summary>
-    /// 首页和浏览的工作，像Player那样启动：场景0，再点击、拖动、按键
+    /// 首页和浏览，像Player那样启动：场景0，再点击、拖动、按键
     /// </summary>
-    public class HomeJobTests : EngineTest
+    public class HomeTests : EngineTest
     {
         const string Content = "/Canvas/Home/Content/";
         const string Grid = "/Canvas/Rooms/RoomScroll/Grid";

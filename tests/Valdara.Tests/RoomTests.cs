@@ -20,14 +20,14 @@ using Xunit;
 namespace Valdara.Tests
 {
     /// <summary>
-    /// 房间场景的工作：2004房间每0.5秒有路人甲(12级,col 1)说“你好”、路人乙(3级,col 2)说“666”
+    /// 房间场景：2004房间每0.5秒有路人甲(12级,col 1)说“你好”、路人乙(3级,col 2)说“666”
     /// </summary>
-    public class RoomJobTests : EngineTest, IDisposable
+    public class RoomTests : EngineTest, IDisposable
     {
         const string SendPanel = "/Canvas/UI/SendPanel/";
         static readonly Color Own = new Color(1, 1, 0);
 
-        public RoomJobTests()
+        public RoomTests()
         {
             Stub.Ensure();
             Scenes.Register();
