@@ -18,12 +18,12 @@ public class CardSliderTopManage : MonoBehaviour,IPointerDownHandler,IPointerUpH
 
     int moveIndexOffset = 0;
     
-    bool exist;
+    bool exited;
     public void OnPointerDown(PointerEventData eventData)
     {
         if (InTweening)
             return;
-        exist = false;
+        exited = false;
 
         down = true;
         mousePosi = CameraRenderManage.Instance.renderCam.ScreenToWorldPoint(Input.mousePosition);
@@ -47,7 +47,7 @@ public class CardSliderTopManage : MonoBehaviour,IPointerDownHandler,IPointerUpH
     {
         if (InTweening)
             return;
-        exist = true;
+        exited = true;
     }
 
     /// <summary>

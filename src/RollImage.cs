@@ -30,7 +30,7 @@ public class RollImage : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 
     private int moveIndexOffset;
 
-    bool exist = false;
+    bool exited = false;
 
     private void Start()
     {
@@ -46,7 +46,7 @@ public class RollImage : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
         if (InTweening) return;
         if (Input.touchCount > 1) return;
 
-        exist = false;
+        exited = false;
         // The outer scroll is disabled while the strip is dragged and re-enabled only in
         // movingComplete.
         parentScrollRect.enabled = false;
@@ -91,7 +91,7 @@ public class RollImage : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 
         // A move within 5% of a page width, without the pointer leaving, counts as a tap and loads
         // scene 1 for this room.
-        if (moveDis <= rWidth * 0.05f && !exist)
+        if (moveDis <= rWidth * 0.05f && !exited)
         {
             moveIndexOffset = 0;
             movingComplete();
@@ -166,7 +166,7 @@ public class RollImage : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
         if (InTweening) return;
         if (Input.touchCount > 1) return;
         // Once the pointer leaves, release can no longer count as a tap.
-        exist = true;
+        exited = true;
     }
 
     private void Update()
