@@ -123,20 +123,20 @@ public class Ad:MonoBehaviour
     public void Msg(string msg)
     {
         print(msg);
-       const string titleS= "GDT_Banner_";
-        const string titleC = "GDT_Interstitial_";
-        if (msg.StartsWith(titleS))
+       const string bannerPrefix= "GDT_Banner_";
+        const string interstitialPrefix = "GDT_Interstitial_";
+        if (msg.StartsWith(bannerPrefix))
         {
-            msg = msg.Substring(titleS.Length);
+            msg = msg.Substring(bannerPrefix.Length);
             if(msg.StartsWith("onADClicked"))
             {
                 print("Click Banner");
                 GDTAD.CloseBanner();
             }
         }
-        else if(msg.StartsWith(titleC))
+        else if(msg.StartsWith(interstitialPrefix))
         {
-            msg = msg.Substring(titleC.Length);
+            msg = msg.Substring(interstitialPrefix.Length);
             if (msg.StartsWith("onADClicked"))
             {
                 print("Click Interstitial");

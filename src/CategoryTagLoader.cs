@@ -15,24 +15,24 @@ public class CategoryTagLoader : MonoBehaviour
 
     void Start()
     {
-        List<System.Tuple<string, string>> asset = new List<System.Tuple<string, string>>();
-        asset.Add(System.Tuple.Create("热门游戏", "/directory/index/game"));
-        asset.Add(System.Tuple.Create("电脑游戏", "/directory/index/PCgame"));
-        asset.Add(System.Tuple.Create("王者荣耀", "/directory/index/wzry"));
-        asset.Add(System.Tuple.Create("客厅游戏", "/directory/index/ktyx"));
-        asset.Add(System.Tuple.Create("手机游戏", "/directory/index/sjyx"));
-        asset.Add(System.Tuple.Create("娱乐", "/directory/index/yl"));
-        asset.Add(System.Tuple.Create("颜值", "/directory/index/yz"));
-        asset.Add(System.Tuple.Create("科技", "/directory/index/kj"));
-        asset.Add(System.Tuple.Create("文娱课堂", "/directory/index/wykt"));
-        asset.Add(System.Tuple.Create("正能量", "/directory/index/znl"));
+        List<System.Tuple<string, string>> categories = new List<System.Tuple<string, string>>();
+        categories.Add(System.Tuple.Create("热门游戏", "/directory/index/game"));
+        categories.Add(System.Tuple.Create("电脑游戏", "/directory/index/PCgame"));
+        categories.Add(System.Tuple.Create("王者荣耀", "/directory/index/wzry"));
+        categories.Add(System.Tuple.Create("客厅游戏", "/directory/index/ktyx"));
+        categories.Add(System.Tuple.Create("手机游戏", "/directory/index/sjyx"));
+        categories.Add(System.Tuple.Create("娱乐", "/directory/index/yl"));
+        categories.Add(System.Tuple.Create("颜值", "/directory/index/yz"));
+        categories.Add(System.Tuple.Create("科技", "/directory/index/kj"));
+        categories.Add(System.Tuple.Create("文娱课堂", "/directory/index/wykt"));
+        categories.Add(System.Tuple.Create("正能量", "/directory/index/znl"));
 
-        foreach (System.Tuple<string,string> p in asset)
+        foreach (System.Tuple<string,string> p in categories)
         {
-            GameObject gameObject = Instantiate(CategoryTagPrefab);
-            gameObject.GetComponent<CategoryTagUI>().Initial(p.Item1, "https://www.valdara.com" + p.Item2 + "?isAjax=1");
+            GameObject obj = Instantiate(CategoryTagPrefab);
+            obj.GetComponent<CategoryTagUI>().Initial(p.Item1, "https://www.valdara.com" + p.Item2 + "?isAjax=1");
             // Passing false keeps the prefab's local layout instead of its world position.
-            gameObject.transform.SetParent(transform, false);
+            obj.transform.SetParent(transform, false);
         }
     }
 

@@ -20,31 +20,31 @@ public class CategoryTagUI : MonoBehaviour
 
     IEnumerator initial(string url)
     {
-        UnityWebRequest uriq = UnityWebRequest.Get(url);
-        yield return uriq.Send();
+        UnityWebRequest req = UnityWebRequest.Get(url);
+        yield return req.Send();
 
         // A failed request is only logged, and no items are created.
-        if (uriq.isError)
+        if (req.isError)
         {
-            print(uriq.error);
+            print(req.error);
         }
         else
         {
-            string result = uriq.downloadHandler.text;
+            string result = req.downloadHandler.text;
             MatchCollection matches = regexObj.Matches(result);
 
             foreach (Match m in matches)
             {
-                string maincurl = m.Groups[1].Value;
+                string itemUrl = m.Groups[1].Value;
                 string title = m.Groups[2].Value;
 
-                GameObject gameObject = Instantiate(itemPrefab);
-                gameObject.transform.SetParent(itemRoot,false);
-                gameObject.GetComponent<CategoryItemUI>().Initial(title,maincurl);
+                GameObject obj = Instantiate(itemPrefab);
+                obj.transform.SetParent(itemRoot,false);
+                obj.GetComponent<CategoryItemUI>().Initial(title,itemUrl);
             }
                 
         }
-        uriq.Dispose();
+        req.Dispose();
     }
 
     public void Initial(string name,string url)
