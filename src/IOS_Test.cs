@@ -5,11 +5,9 @@ public static class IOS_Test
 {
    static public  void StartUp()
     {
-        ;
     }
     static public void StartVoice()
     {
-        ;
     }
     static public void EnterURL(string url )
     {

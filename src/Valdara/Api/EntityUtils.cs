@@ -94,7 +94,7 @@ namespace Valdara.Api
             {
                 return cateId.ToString();
             }
-            else if(string.IsNullOrEmpty(cateName)||string.IsNullOrEmpty(cateName))
+            else if(string.IsNullOrEmpty(cateName))
             {
                 return string.Empty;
             }
