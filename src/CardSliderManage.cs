@@ -74,11 +74,11 @@ public class CardSliderManage : MonoBehaviour
         rawImg.texture = img;
         var rect = newCard.transform as RectTransform;
 
-        var temp = rect.sizeDelta;
+        var size = rect.sizeDelta;
         // Keeps the picture's aspect ratio at the prefab's width, e.g. a 1000x500 image on a
         // 300-wide card gives a height of 150.
         float w_h = (img.width * 1f / img.height);
-        rect.sizeDelta = new Vector2(temp.x, temp.x / w_h);
+        rect.sizeDelta = new Vector2(size.x, size.x / w_h);
 
         int i = 0;
         if (firstItem)//占用最新一项
@@ -100,11 +100,11 @@ public class CardSliderManage : MonoBehaviour
 
         // Stack offset grows with Up's child count, e.g. the third card in Up sits 150 up and
         // animates to x 60.
-        int targetPosi = i * 50;
-        rect.anchoredPosition = new Vector2(temp.x, targetPosi);//先移动到正确的静止位置
+        int targetY = i * 50;
+        rect.anchoredPosition = new Vector2(size.x, targetY);//先移动到正确的静止位置
 
-        int targetPosi2 = i * 20;
-        rect.DOAnchorPos(new Vector2(targetPosi2, targetPosi), 0.5f);
+        int targetX = i * 20;
+        rect.DOAnchorPos(new Vector2(targetX, targetY), 0.5f);
 
     }
 
@@ -125,10 +125,10 @@ public class CardSliderManage : MonoBehaviour
 
             // Older cards in Down sit further off: with 3 cards the first goes to (60, -150) and
             // the newest to (20, -50).
-            int targetPosi = (count - i) * (-50);
-            int targetPosi2 = (count - i) * (20);
+            int targetY = (count - i) * (-50);
+            int targetX = (count - i) * (20);
 
-            r.DOAnchorPos(new Vector2(targetPosi2, targetPosi), 0.5f).SetEase(Ease.Linear);
+            r.DOAnchorPos(new Vector2(targetX, targetY), 0.5f).SetEase(Ease.Linear);
 
         }
 
@@ -138,16 +138,16 @@ public class CardSliderManage : MonoBehaviour
         (first.transform as RectTransform).DOAnchorPos(Vector2.zero, 0.5f).SetEase(Ease.Linear);
 
 
-        int count2 = Up.transform.childCount;
+        int upCount = Up.transform.childCount;
 
-        for (int i = 0; i < count2; i++)
+        for (int i = 0; i < upCount; i++)
         {
             var r = Up.transform.GetChild(i) as RectTransform;
 
-            int targetPosi = (count2 - i) * (50);
-            int targetPosi2 = (count2 - i) * (20);
+            int targetY = (upCount - i) * (50);
+            int targetX = (upCount - i) * (20);
 
-            r.DOAnchorPos(new Vector2(targetPosi2, targetPosi), 0.5f).SetEase(Ease.Linear);
+            r.DOAnchorPos(new Vector2(targetX, targetY), 0.5f).SetEase(Ease.Linear);
 
         }
         return true;
@@ -167,10 +167,10 @@ public class CardSliderManage : MonoBehaviour
         for (int i = 0; i < count; i++)
         {
             var r = Up.transform.GetChild(i) as RectTransform;
-            int targetPosi = (count - i) * (50);
-            int targetPosi2 = (count - i) * (20);
+            int targetY = (count - i) * (50);
+            int targetX = (count - i) * (20);
 
-            r.DOAnchorPos(new Vector2(targetPosi2, targetPosi), 0.5f).SetEase(Ease.Linear);
+            r.DOAnchorPos(new Vector2(targetX, targetY), 0.5f).SetEase(Ease.Linear);
         }
 
         int downcount = Down.transform.childCount;
@@ -187,10 +187,10 @@ public class CardSliderManage : MonoBehaviour
         for (int i = 0; i < downcount; i++)
         {
             var r = Down.transform.GetChild(i) as RectTransform;
-            int targetPosi = (downcount - i) * (-50);
-            int targetPosi2 = (downcount - i) * (20);
+            int targetY = (downcount - i) * (-50);
+            int targetX = (downcount - i) * (20);
 
-            r.DOAnchorPos(new Vector2(targetPosi2, targetPosi), 0.5f).SetEase(Ease.Linear);
+            r.DOAnchorPos(new Vector2(targetX, targetY), 0.5f).SetEase(Ease.Linear);
 
         }
         return true;
